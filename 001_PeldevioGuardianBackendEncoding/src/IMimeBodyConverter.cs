@@ -1,0 +1,12 @@
+using System;
+using System.Text;
+
+using Peldevio.Guardian.Backend.Encoding.Mime;
+
+namespace Peldevio.Guardian.Backend.Encoding
+{
+    public interface IMimeBodyConverter
+    {
+        Peldevio.Guardian.Backend.Encoding.Mime.IMimeBody Convert(object source);
+    }
+}

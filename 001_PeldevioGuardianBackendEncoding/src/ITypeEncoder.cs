@@ -1,0 +1,10 @@
+using System.Text;
+
+namespace Peldevio.Guardian.Backend.Encoding
+{
+    public interface ITypeEncoder
+    {
+        object Encode(object source);
+        object Decode(object source);
+    }
+}

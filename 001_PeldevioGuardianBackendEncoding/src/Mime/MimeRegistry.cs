@@ -1,0 +1,21 @@
+using System;
+using System.IO;
+
+using Microsoft.Win32;
+
+namespace Peldevio.Guardian.Backend.Encoding.Mime
+{
+    public static class MimeRegistry
+    {
+        public static string GetContentTypeFromFile(string filename)
+        {
+            return GetContentTypeFromExtension(Path.GetExtension(filename));
+        }
+
+        public static string GetContentTypeFromExtension(string filename)
+        {
+            RegistryKey rk = Registry.ClassesRoot.OpenSubKey(filename);
+            return rk.GetValue("Content-Type").ToString();
+        }
+    }
+}

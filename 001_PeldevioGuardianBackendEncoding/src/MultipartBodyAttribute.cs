@@ -1,0 +1,9 @@
+using System;
+
+namespace Peldevio.Guardian.Backend.Encoding
+{
+    [AttributeUsage(AttributeTargets.Parameter, Inherited = false, AllowMultiple = false)]
+    public sealed class MultipartBodyAttribute : Attribute
+    {
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+
+namespace Peldevio.Guardian.Backend.Encoding
+{
+    [AttributeUsage(AttributeTargets.Enum | AttributeTargets.Parameter | AttributeTargets.ReturnValue | AttributeTargets.Class | AttributeTargets.Struct, Inherited = false, AllowMultiple = false)]
+    public sealed class TypeEncoderAttribute : Attribute
+    {
+        public TypeEncoderAttribute(Type converterType)
+        {
+            EncoderType = converterType;
+        }
+
+        public Type EncoderType { get; set; }
+    }
+}

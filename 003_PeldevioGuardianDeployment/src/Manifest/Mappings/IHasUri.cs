@@ -1,0 +1,9 @@
+using System;
+
+namespace Peldevio.Guardian.Deployment.Manifest.Mappings
+{
+    public interface IHasUri
+    {
+        Uri ResolveUri();
+    }
+}

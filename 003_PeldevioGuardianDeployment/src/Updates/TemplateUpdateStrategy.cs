@@ -1,0 +1,82 @@
+using System;
+using System.IO;
+using Peldevio.Guardian.Deployment.Internal;
+using Peldevio.Guardian.Deployment.Manifest;
+using Peldevio.Guardian.Deployment.Manifest.Mappings;
+using Peldevio.Infrastructure.Mathematics.Hashing;
+
+namespace Peldevio.Guardian.Deployment.Updates
+{
+    internal abstract class TemplateUpdateStrategy : UpdateStrategy
+    {
+        #region Protected Static Methods
+
+        protected static string CalculateHash(HashType hashType, string localPath)
+        {
+            var hashCalculator = HashCalculators.Select(hashType);
+            var bytes = File.ReadAllBytes(localPath);
+            return hashCalculator.CalculateHash(bytes);
+        }
+
+        protected bool ValidateHash(IHasIdentity item, string path)
+        {
+            return item.Identity != null
+                       ? CalculateHash(item.Identity.HashType, path) == item.Identity.Hash
+                       : false;
+        }
+
+        #endregion
+
+        #region Protected Methods
+
+        protected abstract void UpdateAssembly(XAssembly assembly, string assemblyPath, string folderPath, ServerCommunicator communicator);
+        protected abstract void UpdateFile(XFile file, string filePath, string folderPath, ServerCommunicator communicator);
+
+        #endregion
+
+        #region Protected Virtual Methods
+
+        protected virtual void UpdateAssemblies(XFolder folder, string folderPath, ServerCommunicator communicator)
+        {
+            string assemblyPath;
+            foreach (var assembly in folder.Assemblies)
+            {
+                assemblyPath = Path.Combine(folderPath, assembly.AssemblyName);
+                UpdateAssembly(assembly, assemblyPath, folderPath, communicator);
+            }
+        }
+
+        protected virtual void UpdateFiles(XFolder folder, string folderPath, ServerCommunicator communicator)
+        {
+            string filePath;
+            foreach (var file in folder.Files)
+            {
+                filePath = Path.Combine(folderPath, file.FileName);
+                UpdateFile(file, filePath, folderPath, communicator);
+            }
+        }
+
+        #endregion
+
+        #region Overridden Methods
+
+        internal sealed override void Update(DeploymentManifest manifest, ServerCommunicator communicator)
+        {
+            string folderPath;
+            foreach (var folder in manifest.Deployment.Folders)
+            {
+                folderPath = Path.Combine(Environment.CurrentDirectory, folder.RelativePath.TrimStart('.', '\\'));
+                if (!Directory.Exists(folderPath))
+                {
+                    Logger.Trace("Creating folder " + folderPath);
+                    Transacted.CreateFolder(folderPath);
+                }
+
+                UpdateAssemblies(folder, folderPath, communicator);
+                UpdateFiles(folder, folderPath, communicator);
+            }
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Peldevio.Guardian.Modules.Web.Blacklist
+{
+    interface IBlacklistProvider
+    {
+        BlockStatus IsFiltered(Uri requestUri);
+    }
+}

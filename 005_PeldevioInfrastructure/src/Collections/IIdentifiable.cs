@@ -1,0 +1,6 @@
+using System;
+namespace Peldevio.Infrastructure.Collections {
+	public interface IIdentifiable {
+		Guid Id {get;}
+	}
+}

@@ -1,0 +1,7 @@
+using System.Collections.Generic;
+
+namespace Peldevio.Infrastructure.Collections {
+	public interface IParent<out TChild> {
+		IEnumerable<TChild> Children {get;}
+	}
+}

@@ -1,0 +1,5 @@
+namespace Peldevio.Infrastructure.IO.FileSystems.Isolated {
+	public interface IIsolatedStorageProvider {
+		IIsolatedStorage IsolatedStorage {get;}
+	}
+}

@@ -1,0 +1,9 @@
+using System.Net;
+namespace Peldevio.Infrastructure.IO.Networking {
+	public interface IRemoteEndpointProvider {
+		/// <summary>
+		///  Gets the remote endpoint
+		/// </summary>
+		EndPoint RemoteEndpoint {get;}
+	}
+}

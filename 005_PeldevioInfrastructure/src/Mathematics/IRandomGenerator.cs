@@ -1,0 +1,5 @@
+namespace Peldevio.Infrastructure.Mathematics {
+	public interface IRandomGenerator {
+		int Next();
+	}
+}

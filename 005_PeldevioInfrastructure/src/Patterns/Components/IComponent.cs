@@ -1,0 +1,5 @@
+namespace Peldevio.Infrastructure.Patterns.Components {
+	public interface IComponent {
+		IServiceSite ServiceSite {get;}
+	}
+}

@@ -1,0 +1,5 @@
+namespace Peldevio.Infrastructure.Patterns.Creational {
+	public interface IFactory<out T> {
+		T Get();
+	}
+}

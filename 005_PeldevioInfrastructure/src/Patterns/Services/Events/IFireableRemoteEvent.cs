@@ -1,0 +1,5 @@
+namespace Peldevio.Infrastructure.Patterns.Services.Events {
+	public interface IFireableRemoteEvent : IRemoteEvent {
+		void FireEvent();
+	}
+}

@@ -1,0 +1,5 @@
+namespace Peldevio.Infrastructure.WPF.Patterns {
+	public interface IDesignTimeAware {
+		void DesignTimeInitialization();
+	}
+}
