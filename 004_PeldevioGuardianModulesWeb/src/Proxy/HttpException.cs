@@ -50,7 +50,7 @@ namespace Peldevio.Guardian.Modules.Web.Proxy
 
         public override string ToString()
         {
-            return "HTTP/1.1 {0} {1}".F((int) _statusCode, Message);
+            return "HTTP/1.1 {0} {1}\r\n\r\n".F((int) _statusCode, Message);
         }
     }
 }

@@ -9,24 +9,23 @@ using Peldevio.Infrastructure.IO;
 using Peldevio.Infrastructure.IO.Networking;
 using Peldevio.Infrastructure.IO.Networking.Connections;
 using Peldevio.Infrastructure.IO.Networking.Connections.Sockets;
-using Peldevio.Infrastructure.Observation;
+using Peldevio.Infrastructure.IO.Networking.Utilities;
 using Peldevio.Infrastructure.Patterns.Disposal;
-using Peldevio.Infrastructure.Threading;
 
 namespace Peldevio.Guardian.Modules.Web.Proxy
 {
     // http://www.w3.org/Protocols/rfc2616/rfc2616.html
     internal sealed class LightweightProxyServer : AbstractDisposable
     {
-        private static readonly ILog __logger;
+        private static readonly ILog __logger = LogManager.GetLogger(typeof(LightweightProxyServer));
         private readonly IFilteringDelegate _filteringDelegate;
         private readonly SocketConnectionFactory _connectionFactory;
         private readonly SocketConnectionListener _connectionListener;
         private volatile bool _isTerminating;
 
-        private static readonly SocketCreationOptions __socketCreationOptions;
-        private static readonly EndPointCache __endpointcache;
-        private static readonly IEndpointResolver __endpointResolver;
+        private static readonly SocketCreationOptions __socketCreationOptions = SocketCreationOptions.TcpIp4;
+        private static readonly DnsCache __endpointcache = new DnsCache(TimeSpan.FromMinutes(5));
+        private static readonly IEndpointResolver __endpointResolver = new DnsEndpointResolver(__endpointcache);
 
         public LightweightProxyServer(EndPoint endpoint, IFilteringDelegate filteringDelegate)
         {

@@ -20,7 +20,7 @@ namespace Peldevio.Infrastructure.Caching
         protected readonly ConcurrentDictionary<TKey, TValue> _items;
         protected readonly ICachePolicy _policy;
 
-        protected readonly IStatisticsLoader _statistics = new AtomicStatisticsLoader();
+        protected IStatisticsLoader _statistics = new AtomicStatisticsLoader();
         protected sealed override ICacheStatisticsProvider StatisticsProvider { get { return _statistics; } }
 
         public sealed override long Count { get { return _items.Count; } }
@@ -46,7 +46,7 @@ namespace Peldevio.Infrastructure.Caching
         {
             this.EnsureNotDisposed();
 
-            _items.TryAdd(key, value);
+            if (!_items.TryAdd(key, value)) throw new AlreadyExistsException("The specified key is already mapped in the cache: " + key);
             _policy.OnRefreshed(key, value);
         }
 
@@ -73,9 +73,9 @@ namespace Peldevio.Infrastructure.Caching
         {
             this.EnsureNotDisposed();
 
-            _statistics.RecordEvictions(1);
             TValue value;
-            _items.TryRemove(key, out value);
+            if (!_items.TryRemove(key, out value)) throw new UnmappedKeyException("The specified key is unmapped in the cache: " + key);
+            _statistics.RecordEvictions(1);
             _policy.OnInvalidated(key, value);
         }
 
@@ -83,7 +83,7 @@ namespace Peldevio.Infrastructure.Caching
         {
             this.EnsureNotDisposed();
 
-            _statistics.RecordEvictions(this.Count);
+            _statistics = new AtomicStatisticsLoader();
             _items.Clear();
             _policy.OnInvalidatedAll();
         }

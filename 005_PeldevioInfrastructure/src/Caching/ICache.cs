@@ -8,7 +8,7 @@
  */
 using System;
 using System.Collections.Generic;
-using AutomaticPruner;
+using static Peldevio.Infrastructure.Caching.AutomaticPruner;
 using Peldevio.Infrastructure.Patterns.Disposal;
 
 namespace Peldevio.Infrastructure.Caching

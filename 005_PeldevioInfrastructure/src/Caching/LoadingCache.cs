@@ -56,6 +56,12 @@ namespace Peldevio.Infrastructure.Caching
 
             TValue result = GetIfPresent(key);
 
+            if (result != null && _policy.IsExpired(key, () => result) && _items.TryRemove(key, out result))
+            {
+                _policy.OnInvalidated(key, result);
+                result = default(TValue);
+            }
+
             if (result == null || result.Equals(default(TValue)))
             {
                 var startTime = DateTime.Now;
@@ -73,7 +79,7 @@ namespace Peldevio.Infrastructure.Caching
                     throw new CacheLoaderException(exception);
                 }
 
-                Add(key, result);
+                if (_items.TryAdd(key, result)) _policy.OnRefreshed(key, result);
             }
 
             return result;

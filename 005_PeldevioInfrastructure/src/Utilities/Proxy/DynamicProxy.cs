@@ -96,8 +96,9 @@ namespace Peldevio.Infrastructure.Utilities.Proxy
 		{
 			get
 			{
-				// TypeName belongs to IRemotingTypeInfo, and both of its accessors always throw.
-				throw new NotSupportedException("TypeName is not supported.");
+				// TypeName belongs to IRemotingTypeInfo; the runtime may read it when it builds the
+				// transparent proxy, so it names the proxied type. Setting it always throws.
+				return GetProxiedType().AssemblyQualifiedName;
 			}
 			set
 			{

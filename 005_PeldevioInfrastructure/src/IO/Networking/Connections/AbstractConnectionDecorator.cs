@@ -1,7 +1,6 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
-using Peldevio.Infrastructure.Patterns.Decoration;
 using Peldevio.Infrastructure.Patterns.Disposal;
 
 namespace Peldevio.Infrastructure.IO.Networking.Connections

@@ -15,10 +15,10 @@ namespace Peldevio.Infrastructure.IO.Networking.Connections
         [Flags]
         public enum SelectionFlags : byte
         {
-            Accept = 0,
+            Accept = 4,
             Read = 1,
             Write = 2,
-            Error = 3
+            Error = 8
         }
 
         public interface IRegistration : INotifyDisposed
@@ -123,6 +123,7 @@ namespace Peldevio.Infrastructure.IO.Networking.Connections
         public virtual IRegistration Register(ISelectable element)
         {
             var registration = new Registration(element);
+            registration.Disposed += (sender, args) => Unregister(registration);
 
             _registrationsLock.EnterWriteLock();
 
@@ -136,6 +137,20 @@ namespace Peldevio.Infrastructure.IO.Networking.Connections
             }
 
             return registration;
+        }
+
+        private void Unregister(Registration registration)
+        {
+            _registrationsLock.EnterWriteLock();
+
+            try
+            {
+                _registrations.Remove(registration);
+            }
+            finally
+            {
+                _registrationsLock.ExitWriteLock();
+            }
         }
     }
 }

@@ -1,0 +1,4 @@
+namespace Peldevio.Infrastructure.WPF.Metadata {
+	public interface IExportViewModelMetadata {
+	}
+}
