@@ -31,7 +31,8 @@ namespace Peldevio.Guardian.Deployment {
           if (entryAssembly.IsDefined(typeof(DeploymentManifestAttribute), false)) {
             return entryAssembly.GetFirstAttribute<DeploymentManifestAttribute>(false).ManifestName;
           }
-          return entryAssembly.GetFirstAttribute<AssemblyProductAttribute>(false).Product + ".deployment.manifest";
+          var product = entryAssembly.GetAttributes<AssemblyProductAttribute>(false).FirstOrDefault();
+          if (product != null) { return product.Product + ".deployment.manifest"; }
         }
 
         return DefaultManifestName;

@@ -106,7 +106,7 @@ namespace Peldevio.Infrastructure
                 yield return copyAsync;
                 if (copyAsync.Result == 0)
                     yield break;
-                yield return WriteAsync(destination, buffer);
+                yield return WriteAsync(destination, new ArraySegment<byte>(buffer.Array, buffer.Offset, copyAsync.Result));
             }
         }
     }

@@ -65,7 +65,7 @@ namespace Peldevio.Guardian.Deployment.Validation
             string folderPath;
             foreach (var folder in manifest.Deployment.Folders)
             {
-                folderPath = Path.Combine(Environment.CurrentDirectory, folder.RelativePath.TrimStart('.', '\\'));
+                folderPath = Path.Combine(Environment.CurrentDirectory, folder.RelativePath.TrimStart('.', '\\').Replace('\\', Path.DirectorySeparatorChar));
                 if (!Directory.Exists(folderPath))
                 {
                     Directory.CreateDirectory(folderPath);

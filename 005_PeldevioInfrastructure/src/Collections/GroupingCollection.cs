@@ -84,6 +84,7 @@ namespace Peldevio.Infrastructure.Collections
 
         public void Clear()
         {
+            foreach (var item in _items) item.GroupChanged -= OnGroupChanged;
             _groups.Clear();
             _items.Clear();
         }

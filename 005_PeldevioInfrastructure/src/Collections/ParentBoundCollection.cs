@@ -65,6 +65,8 @@ namespace Peldevio.Infrastructure.Collections
 
         public void Clear()
         {
+            // Reset carries no old items, so the parents are cleared here.
+            foreach (var node in _nodes) node.Parent = null;
             _nodes.Clear();
         }
 

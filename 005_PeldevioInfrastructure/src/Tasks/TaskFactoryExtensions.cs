@@ -11,8 +11,12 @@ namespace Peldevio.Infrastructure.Tasks
             (
                 () =>
                 {
+                    // A task that is already running is waited for instead.
                     foreach (var task in taskSequence)
-                        task.RunSynchronously();
+                    {
+                        if (task.Status == TaskStatus.Created) task.RunSynchronously();
+                        else task.Wait();
+                    }
                 }
             );
         }

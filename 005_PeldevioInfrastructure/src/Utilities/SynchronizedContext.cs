@@ -20,12 +20,17 @@ namespace Peldevio.Infrastructure.Utilities
 		/// </summary>
 		/// <param name="current">The current.</param>
 		protected SynchronizedContext(T current)
-			: base(current)
+			: base(Enter(current))
 		{
-			// The lock is taken after the base constructor has run. Monitor ownership is per
-			// thread and re-entrant, so the thread that built the scope must dispose it, and
+		}
+
+		private static T Enter(T current)
+		{
+			// The lock is taken before the base constructor sets Current. Monitor ownership is
+			// per thread and re-entrant, so the thread that built the scope must dispose it, and
 			// nested scopes on one thread do not block.
 			Monitor.Enter(__syncRoot);
+			return current;
 		}
 
 		/// <summary>
@@ -34,17 +39,18 @@ namespace Peldevio.Infrastructure.Utilities
 		/// <param name="managed">Indicates whether the managed resources should be disposed.</param>
 		protected override void Dispose(bool managed)
 		{
+			// Current is cleared while the lock is still held.
+			base.Dispose(managed);
+
 			if (managed)
 			{
-				// A failing exit is swallowed so that base disposal still runs.
+				// A failing exit is swallowed.
 				try
 				{
 					Monitor.Exit(__syncRoot);
 				}
 				catch { }
 			}
-
-			base.Dispose(managed);
 		}
 	}
 }

@@ -1,10 +1,12 @@
 using System;
+using System.Runtime.Serialization;
 
 namespace Peldevio.Infrastructure.WCF
 {
 	/// <summary>
 	/// Used to indicate errors that occur during the communication to and from a WCF service.
 	/// </summary>
+	[Serializable]
 	public class ServiceException : Exception
 	{
 		/// <summary>
@@ -22,6 +24,11 @@ namespace Peldevio.Infrastructure.WCF
 		/// <param name="innerException">The exception that caused the current exception to be thrown.</param>
 		public ServiceException(Exception innerException)
 			: base("An error occurred during service communication.", innerException)
+		{
+		}
+
+		protected ServiceException(SerializationInfo info, StreamingContext context)
+			: base(info, context)
 		{
 		}
 	}

@@ -61,7 +61,8 @@ namespace Peldevio.Guardian.Deployment.Manifest.Mappings {
       public static void ProcessDirectory(string rootPath, string relativePath, XDeployment deployment, bool recursive = false, IHashCalculator hashCalculator = null) {
         __logger.Trace("Processing directory {0}".F(relativePath));
 
-        var relativePathFromRoot = relativePath.Replace(rootPath, string.Empty);
+        // Manifests separate folders with backslashes, whatever the system that made them.
+        var relativePathFromRoot = relativePath.Replace(rootPath, string.Empty).Replace(Path.DirectorySeparatorChar, '\\');
         if (string.IsNullOrWhiteSpace(relativePathFromRoot)) { relativePathFromRoot = @"\"; }
 
         var assemblyCount = 0;

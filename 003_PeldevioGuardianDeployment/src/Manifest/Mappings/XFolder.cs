@@ -56,7 +56,7 @@ namespace Peldevio.Guardian.Deployment.Manifest.Mappings {
       // Obtain our deployment root and join it with our relative path from root.
       var deployment = (XDeployment)InnerElement.Document.Root;
       var baseUri = deployment.DeploymentUri;
-      var relativePath = RelativePath.Trim(Path.DirectorySeparatorChar).Replace(Path.DirectorySeparatorChar, '/');
+      var relativePath = RelativePath.Trim('\\').Replace('\\', '/');
       return new Uri(baseUri + relativePath);
     }
   }

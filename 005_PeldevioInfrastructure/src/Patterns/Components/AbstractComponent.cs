@@ -7,6 +7,7 @@
 namespace Peldevio.Infrastructure.Patterns.Components
 {
     using System;
+    using System.Collections.Generic;
     using Disposal;
 
     /// <summary>
@@ -25,6 +26,8 @@ namespace Peldevio.Infrastructure.Patterns.Components
         protected AbstractComponent()
             : this(new TransientServiceSite())
         {
+            // The private site belongs to this component alone, so it goes with it.
+            Disposed += (sender, args) => ((IDisposable) _serviceSite).Dispose();
         }
 
         /// <summary>
@@ -34,6 +37,9 @@ namespace Peldevio.Infrastructure.Patterns.Components
         protected AbstractComponent(IServiceSite serviceSite)
         {
             this._serviceSite = serviceSite;
+            // The site keeps its components, and disposes them with itself.
+            var components = serviceSite.Components as ICollection<IComponent>;
+            if (components != null) components.Add(this);
         }
 
         /// <summary>

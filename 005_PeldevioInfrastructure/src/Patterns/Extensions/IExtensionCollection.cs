@@ -18,7 +18,7 @@ namespace Peldevio.Infrastructure.Patterns.Extensions {
 		/// Removes all extensions
 		/// </summary>
 		void Clear();
-		TExtension Find<TExtension>(bool considerDerived = true) where TExtension : class, IExtension<T>;
+		TExtension Find<TExtension>(bool considerDerived = false) where TExtension : class, IExtension<T>;
 		IEnumerable<TExtension> FindAll<TExtension>() where TExtension : class, IExtension<T>;
 	}
 }

@@ -1,8 +1,8 @@
 /*
  * Sends each intercepted call to a list of targets of one type, running the method on every target
  * in list order. A method that returns void is broadcast and yields null. A method whose return
- * type implements IEnumerable yields a list holding each target's own result. Any other return
- * type is rejected before any target is invoked.
+ * type implements IEnumerable yields the items of every target's result, in an array or a list of
+ * the return type's element type. Any other return type is rejected before any target is invoked.
  */
 using System;
 using System.Collections;
@@ -49,14 +49,24 @@ namespace Peldevio.Infrastructure.Utilities.Proxy
 			}
 		}
 
-		private IEnumerable ExecuteAndAggregate(MethodBase method, object[] parameters)
+		private IEnumerable ExecuteAndAggregate(MethodInfo method, object[] parameters)
 		{
-			// Results are not flattened. For example, two targets that each return a three-item
-			// list give a two-element list whose items are those two lists.
-			return _targets.Select(target =>
+			// Two targets that each return a three-item list give one list of six items.
+			var elementType = method.ReturnType.IsArray
+				? method.ReturnType.GetElementType()
+				: method.ReturnType.GetInterfaces().Concat(new[] { method.ReturnType })
+					.Where(type => type.IsGenericType && type.GetGenericTypeDefinition() == typeof(IEnumerable<>))
+					.Select(type => type.GetGenericArguments()[0]).FirstOrDefault() ?? typeof(object);
+			var results = (IList) Activator.CreateInstance(typeof(List<>).MakeGenericType(elementType));
+			foreach (var target in _targets)
 			{
-				return method.Invoke(target, parameters);
-			}).ToList();	// ToList because the execution is prohibited until the enumerator is called - in this case having already left the method call.
+				foreach (var item in (IEnumerable) method.Invoke(target, parameters)) results.Add(item);
+			}
+
+			if (!method.ReturnType.IsArray) return results;
+			var array = Array.CreateInstance(elementType, results.Count);
+			results.CopyTo(array, 0);
+			return array;
 		}
 
 		private void Execute(MethodBase method, object[] parameters)
@@ -95,7 +105,7 @@ namespace Peldevio.Infrastructure.Utilities.Proxy
 
 			if (aggregate)
 			{
-				return ExecuteAndAggregate(method, parameters);
+				return ExecuteAndAggregate(methodInfo, parameters);
 			}
 
 			Execute(method, parameters);

@@ -3,7 +3,7 @@
  * ProxiedChannel acts as both the proxy's target and its handler. Every call is forwarded by
  * reflection to the channel it holds at that moment, and a faulted channel is replaced with a
  * fresh one from the same factory. Depending on failFast, errors come back either as a logged
- * single retry that returns null, or as ServiceException and FailedConnectionException. The caller
+ * single retry that returns the return type's default, or as ServiceException and FailedConnectionException. The caller
  * receives the proxy plus a separate disposal token.
  */
 using System;
@@ -68,8 +68,12 @@ namespace Peldevio.Infrastructure.WCF.Reliability
 					// Subscribing to the new channel's Faulted event keeps recovery going for
 					// every later fault, not just the first.
 					CommunicationObject.Faulted += OnFaulted;
+					// A subscription service drops the faulted session's subscription, so the
+					// new channel subscribes again.
+					var subscription = Channel as ISubscriptionService;
+					if (subscription != null) subscription.Subscribe();
 				}
-				catch (FaultException ex)
+				catch (CommunicationException ex)
 				{
 					_logger.Error("An error occurred during IPC communication.", ex);
 				}
@@ -123,7 +127,7 @@ namespace Peldevio.Infrastructure.WCF.Reliability
 						{
 							// This retry reads Channel again, so it uses the replacement if
 							// OnFaulted ran in the meantime. If the retry also fails, the call
-							// returns null.
+							// returns the default of its return type.
 							return method.Invoke(Channel, parameters);
 						}
 						catch (Exception e2)
@@ -131,7 +135,8 @@ namespace Peldevio.Infrastructure.WCF.Reliability
 							_logger.Error("An error occurred whilst interacting with a service.", e2);
 						}
 
-						return null;
+						var returnType = ((System.Reflection.MethodInfo) method).ReturnType;
+						return returnType.IsValueType && returnType != typeof(void) ? Activator.CreateInstance(returnType) : null;
 					}
 
 					var innerException = e.InnerException;

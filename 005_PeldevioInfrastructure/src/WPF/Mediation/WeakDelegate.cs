@@ -3,6 +3,8 @@
  * subscriber alive. While the target lives, a delegate can be rebuilt from them on demand.
  */
 using System;
+using System.Linq;
+using System.Linq.Expressions;
 using System.Reflection;
 
 namespace Peldevio.Infrastructure.WPF.Mediation
@@ -20,7 +22,7 @@ namespace Peldevio.Infrastructure.WPF.Mediation
 		{
 			_weakRef = new WeakReference(target);
 			_method = method;
-			_delegateType = typeof(Action);
+			_delegateType = Expression.GetActionType(method.GetParameters().Select(p => p.ParameterType).ToArray());
 		}
 
 		/// <summary>
@@ -39,7 +41,7 @@ namespace Peldevio.Infrastructure.WPF.Mediation
 			var target = _weakRef.Target;
 			if (target != null)
 			{
-				// The delegate is always an Action, so the method must take no parameters and
+				// The delegate is an Action of the method's parameter types, so the method must
 				// return void, or CreateDelegate throws.
 				return Delegate.CreateDelegate(_delegateType, target, _method);
 			}

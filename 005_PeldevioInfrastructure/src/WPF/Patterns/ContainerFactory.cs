@@ -24,7 +24,7 @@ namespace Peldevio.Infrastructure.WPF.Patterns
         /// of assemblies that others reference.
         /// </summary>
         private static readonly string __currentAssemblyName =
-            Assembly.GetExecutingAssembly().FullName;
+            Assembly.GetExecutingAssembly().GetName().Name;
 
         /// <summary>
         /// Holds only the file name, with no directory, so it can be compared with a loaded
@@ -71,13 +71,14 @@ namespace Peldevio.Infrastructure.WPF.Patterns
 
         private static AggregateCatalog GetRunTimeCatalog()
         {
-            // At run time, only parts declared in the entry assembly are discovered; exports in
-            // other loaded assemblies are never seen.
+            // At run time, parts declared in the entry assembly and in this library (Mediator,
+            // TaskDialogProvider) are discovered; exports in other loaded assemblies are never seen.
             return new AggregateCatalog
             {
                 Catalogs =
                 {
-                    new AssemblyCatalog(Assembly.GetEntryAssembly())
+                    new AssemblyCatalog(Assembly.GetEntryAssembly()),
+                    new AssemblyCatalog(Assembly.GetExecutingAssembly())
                 }
             };
         }

@@ -49,6 +49,8 @@ namespace Peldevio.Infrastructure.WPF.Patterns
             if (container != null)
             {
                 __container = container;
+                // Handed to composition, so OnImportsSatisfied retries the queued views.
+                container.ComposeParts(this);
             }
         }
 

@@ -3,9 +3,9 @@ namespace Peldevio.Infrastructure.WPF.Utility {
 		None = 0,
 		Ok = 1,
 		Cancel = 2,
-		Yes = 4,
-		No = 6,
-		Retry = 7,
+		Retry = 4,
+		Yes = 6,
+		No = 7,
 		Close = 8
 	}
 }

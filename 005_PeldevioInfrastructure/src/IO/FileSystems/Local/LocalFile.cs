@@ -20,7 +20,7 @@ namespace Peldevio.Infrastructure.IO.FileSystems.Local
 
         public Stream Open(FileAccess fileAccess)
         {
-            return _shouldCreate ? FileEx.AttemptOpen(_path, FileMode.Create, fileAccess, FileShare.Read)
+            return _shouldCreate ? FileEx.AttemptOpen(_path, FileMode.OpenOrCreate, fileAccess, FileShare.Read)
                                  : FileEx.AttemptOpen(_path, FileMode.Open, fileAccess, FileShare.Read);
         }
     }

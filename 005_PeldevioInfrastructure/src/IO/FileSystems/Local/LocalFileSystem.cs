@@ -21,7 +21,7 @@ namespace Peldevio.Infrastructure.IO.FileSystems.Local
         public override FileInfo GetFileInfo(string path)
         {
             var info = new System.IO.FileInfo(path);
-            return new FileInfo(info.Name, info.Length, info.DirectoryName);
+            return new FileInfo(info.Name, info.Length, info.FullName);
         }
 
         public override FolderInfo GetFolderInfo(string path)

@@ -85,11 +85,17 @@ namespace Peldevio.Infrastructure.IO.FileSystems.Local
                 string name = System.IO.Path.GetFileName(file);
                 File.Copy(file, System.IO.Path.Combine(to, name));
             }
+
+            foreach (string folder in Directory.GetDirectories(from))
+            {
+                string name = System.IO.Path.GetFileName(folder);
+                new LocalFolder(from).CopyFolder(name, System.IO.Path.GetFullPath(System.IO.Path.Combine(to, name)));
+            }
         }
 
         public void DeleteFolder(string path)
         {
-            Directory.Delete(TranslatePath(path));
+            Directory.Delete(TranslatePath(path), true);
         }
 
         public IEnumerable<IFile> GetFolderContents(string pattern)
