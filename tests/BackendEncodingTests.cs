@@ -98,7 +98,7 @@ namespace Peldevio.Tests
                 Assert.Equal(Status.ByDomain, aspect.Query("http://blocked.example/x"));
                 Assert.Equal(Status.ByUrl, aspect.Query("http://other.example/page"));
                 Assert.Equal(Status.Safe, aspect.Query("http://other.example/"));
-                Assert.Contains("/getAddressBlockStatus address=http://other.example/ deviceCode=" + deviceCode, central.Lines);
+                Assert.Single(central.LinesContaining("/getAddressBlockStatus address=http://other.example/ deviceCode=" + deviceCode));
 
                 var refused = Assert.Throws<WebException>(() => new CentralClient(central.Address, null).GetAspect<IStatusAspect>().Query("http://a.example/"));
                 Assert.Equal(HttpStatusCode.Forbidden, ((HttpWebResponse) refused.Response).StatusCode);

@@ -42,28 +42,29 @@ namespace Peldevio.Tests
             return HashCalculators.SHA256.CalculateHash(File.ReadAllBytes(path));
         }
 
-        /// <summary>A manifest of the root folder: the lazy assembly, validated.txt and the given entries.</summary>
-        public string Manifest(Version version, string entries)
+        /// <summary>A manifest of the root folder (the lazy assembly, validated.txt and the given entries) and other folders.</summary>
+        public string Manifest(Version version, string entries, string folders = "")
         {
             return "<deployment xmlns='urn:schemas-pritator-com:deploymentmanifest' version='" + version + "' deploymentUri='" + Server.Address + "'>" +
                    "<folders><folder relativePath='\\'><assembly name='LazyLoaded.dll' version='1.0.0' lazy='true' />" +
                    "<file name='validated.txt'><identity hash='" + Hash(Path.Combine(Server.Root, "validated.txt")) + "' hashType='sha256' /></file>" +
-                   entries + "</folder></folders></deployment>";
+                   entries + "</folder>" + folders + "</folders></deployment>";
         }
 
         /// <summary>Serves a manifest one version above the deployed copy's, with the given entries.</summary>
-        public Version ServeNextVersion(string entries)
+        public Version ServeNextVersion(string entries, string folders = "")
         {
             var current = ApplicationDeployment.Current.CurrentVersion;
             var next = new Version(current.Major + 1, 0, 0);
-            File.WriteAllText(Path.Combine(Server.Root, ApplicationDeployment.DeploymentManifestName), Manifest(next, entries));
+            File.WriteAllText(Path.Combine(Server.Root, ApplicationDeployment.DeploymentManifestName), Manifest(next, entries, folders));
             return next;
         }
 
         /// <summary>Puts a file on the server and returns its manifest entry.</summary>
-        public string ServeFile(string name, string content)
+        public string ServeFile(string name, string content, string folder = "")
         {
-            var path = Path.Combine(Server.Root, name);
+            Directory.CreateDirectory(Path.Combine(Server.Root, folder));
+            var path = Path.Combine(Server.Root, folder, name);
             File.WriteAllText(path, content);
             return "<file name='" + name + "'><identity hash='" + Hash(path) + "' hashType='sha256' /></file>";
         }
@@ -146,12 +147,15 @@ namespace Peldevio.Tests
         {
             File.WriteAllText(DeploymentFixture.Local("update.txt"), "old");
             File.Delete(DeploymentFixture.Local("added.txt"));
-            var next = _fixture.ServeNextVersion(_fixture.ServeFile("update.txt", "new") + _fixture.ServeFile("added.txt", "added"));
+            if (Directory.Exists(DeploymentFixture.Local("nested"))) Directory.Delete(DeploymentFixture.Local("nested"), true);
+            var nested = "<folder relativePath='\\nested\\deeper'>" + _fixture.ServeFile("file.txt", "nested", Path.Combine("nested", "deeper")) + "</folder>";
+            var next = _fixture.ServeNextVersion(_fixture.ServeFile("update.txt", "new") + _fixture.ServeFile("added.txt", "added"), nested);
 
             ApplicationDeployment.Current.Update();
 
             Assert.Equal("new", File.ReadAllText(DeploymentFixture.Local("update.txt")));
             Assert.Equal("added", File.ReadAllText(DeploymentFixture.Local("added.txt")));
+            Assert.Equal("nested", File.ReadAllText(DeploymentFixture.Local(Path.Combine("nested", "deeper", "file.txt"))));
             Assert.Equal(next, ApplicationDeployment.Current.CurrentVersion);
             Assert.Equal(next, ApplicationDeployment.GetLocalDeploymentManifest().Deployment.Version);
             Assert.Empty(Leftovers("update.txt"));

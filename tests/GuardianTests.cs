@@ -79,7 +79,7 @@ namespace Peldevio.Tests
 
                 Assert.StartsWith("HTTP/1.1 404 ", answer);
                 Assert.EndsWith("\r\n\r\n", answer);
-                Assert.Contains(central.Lines, line => line.Contains("address=http://blocked.example/page deviceCode=" + deviceCode));
+                Assert.Single(central.LinesContaining("address=http://blocked.example/page deviceCode=" + deviceCode));
                 // The service has stopped, so the proxy no longer listens.
                 Assert.ThrowsAny<Exception>(() => TestSupport.GetThroughProxy(proxyPort, "http://blocked.example/page"));
             }

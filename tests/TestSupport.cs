@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -166,9 +167,16 @@ namespace Peldevio.Tests
 
         public Uri Address { get; private set; }
 
-        public string[] Lines
+        /// <summary>The lines printed so far that contain the text, waiting a while for the expected number.</summary>
+        public string[] LinesContaining(string text, int expected = 1)
         {
-            get { lock (_lines) return _lines.ToArray(); }
+            for (var attempt = 0; ; attempt++)
+            {
+                string[] lines;
+                lock (_lines) lines = _lines.Where(line => line.Contains(text)).ToArray();
+                if (lines.Length >= expected || attempt == 50) return lines;
+                Thread.Sleep(100);
+            }
         }
 
         public void Dispose()

@@ -32,7 +32,7 @@ namespace Peldevio.Tests
                     Assert.EndsWith("\r\n\r\n", answer);
                 }
 
-                Assert.Equal(3, Array.FindAll(central.Lines, line => line.EndsWith("deviceCode=" + deviceCode)).Length);
+                Assert.Equal(3, central.LinesContaining("deviceCode=" + deviceCode, 3).Length);
             }
         }
     }
