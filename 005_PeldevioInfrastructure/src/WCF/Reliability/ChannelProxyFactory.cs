@@ -3,8 +3,8 @@
  * ProxiedChannel acts as both the proxy's target and its handler. Every call is forwarded by
  * reflection to the channel it holds at that moment, and a faulted channel is replaced with a
  * fresh one from the same factory. Depending on failFast, errors come back either as a logged
- * single retry that returns the return type's default, or as ServiceException and FailedConnectionException. The caller
- * receives the proxy plus a separate disposal token.
+ * single retry that returns the return type's default, or as ServiceException and
+ * FailedConnectionException. The caller receives the proxy plus a separate disposal token.
  */
 using System;
 using System.ServiceModel;
