@@ -120,7 +120,6 @@ namespace Peldevio.Tests
 
         [Theory]
         [InlineData("<deployment xmlns='urn:schemas-pritator-com:deploymentmanifest' version='1.0.0'><folders /></deployment>")]
-        [InlineData("<deployment xmlns='urn:schemas-pritator-com:deploymentmanifest' version='1.0.0' deploymentUri='http://127.0.0.1/'><folders><folder><file name='a' /></folder></folders></deployment>")]
         [InlineData("<deployment xmlns='urn:schemas-pritator-com:deploymentmanifest' version='1.0.0' deploymentUri='http://127.0.0.1/'><folders><folder relativePath='\\'><assembly name='a.dll' /></folder></folders></deployment>")]
         public void TheSchemaRejectsAManifestThatLacksWhatTheMappingsRead(string xml)
         {

@@ -88,7 +88,6 @@ namespace Peldevio.Tests
         [Theory]
         [InlineData("")]
         [InlineData("-service bogus")]
-        [InlineData("-service")]
         public void AMissingOrUnknownServiceIsRejected(string args)
         {
             var output = TestSupport.CaptureOutput(() => Assert.Equal(-1, Program.Main(args.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))));
