@@ -22,17 +22,10 @@ namespace Peldevio.Guardian.Core
             ServiceName = Name;
         }
 
-        /// <summary>
-        /// Gets the appSettings of this executable, where the installer stores the device code.
-        /// </summary>
-        internal static KeyValueConfigurationCollection Settings
-        {
-            get { return ConfigurationManager.OpenExeConfiguration(typeof(CoreService).Assembly.Location).AppSettings.Settings; }
-        }
-
         protected override void OnStart(string[] args)
         {
-            var settings = Settings;
+            // The appSettings of this executable, where the installer stores the device code.
+            var settings = ConfigurationManager.OpenExeConfiguration(typeof(CoreService).Assembly.Location).AppSettings.Settings;
             var endpoint = new IPEndPoint(IPAddress.Parse(settings["ProxyAddress"].Value), int.Parse(settings["ProxyPort"].Value));
             var deviceCode = settings["DeviceCode"] == null || settings["DeviceCode"].Value == "" ? (Guid?) null : Guid.Parse(settings["DeviceCode"].Value);
 
