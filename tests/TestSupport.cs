@@ -43,6 +43,9 @@ namespace Peldevio.Tests
             return port;
         }
 
+        /// <summary>Maps each byte to one char, so binary answers compare whole.</summary>
+        public static readonly Encoding Latin1 = Encoding.GetEncoding(28591);
+
         /// <summary>Sends one GET for an absolute URL through an HTTP proxy and returns the whole answer.</summary>
         public static string GetThroughProxy(int proxyPort, string url)
         {
@@ -53,7 +56,7 @@ namespace Peldevio.Tests
                 var stream = client.GetStream();
                 stream.Write(request, 0, request.Length);
                 stream.ReadTimeout = 10000;
-                return new StreamReader(stream, Encoding.ASCII).ReadToEnd();
+                return new StreamReader(stream, Latin1).ReadToEnd();
             }
         }
 

@@ -14,6 +14,9 @@ namespace Peldevio.Tests
             var root = TestSupport.NewTemporaryDirectory();
             File.WriteAllText(Path.Combine(root, "index.html"), "hello from the origin");
             File.WriteAllText(Path.Combine(root, "secret.html"), "secret");
+            var large = new byte[300 * 1024];
+            new Random().NextBytes(large);
+            File.WriteAllBytes(Path.Combine(root, "large.bin"), large);
             var deviceCode = Guid.NewGuid();
             var proxyPort = TestSupport.FreePort();
 
@@ -24,6 +27,8 @@ namespace Peldevio.Tests
                 var allowed = TestSupport.GetThroughProxy(proxyPort, origin.Address + "index.html");
                 Assert.StartsWith("HTTP/1.1 200", allowed);
                 Assert.EndsWith("hello from the origin", allowed);
+                for (var i = 0; i < 5; i++)
+                    Assert.EndsWith("\r\n\r\n" + TestSupport.Latin1.GetString(large), TestSupport.GetThroughProxy(proxyPort, origin.Address + "large.bin"));
 
                 foreach (var blocked in new[] { origin.Address + "secret.html", "http://blocked.example/any" })
                 {
@@ -32,7 +37,7 @@ namespace Peldevio.Tests
                     Assert.EndsWith("\r\n\r\n", answer);
                 }
 
-                Assert.Equal(3, central.LinesContaining("deviceCode=" + deviceCode, 3).Length);
+                Assert.Equal(8, central.LinesContaining("deviceCode=" + deviceCode, 8).Length);
             }
         }
     }

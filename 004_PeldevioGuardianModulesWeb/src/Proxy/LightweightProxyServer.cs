@@ -240,15 +240,15 @@ namespace Peldevio.Guardian.Modules.Web.Proxy
                         try
                         {
                             destination.EndSend(resultB);
+
+                            // ..keep reading.
+                            source.BeginRead(buffer, 0, buffer.Length, OnDataReceived, context);
                         }
                         catch (Exception)
                         {
                             context.SafeDispose();
                         }
                     }, null);
-
-                    // ..keep reading.
-                    source.BeginRead(buffer, 0, buffer.Length, OnDataReceived, context);
                     return;
                 }
 
