@@ -27,6 +27,7 @@ namespace Peldevio.Tests
             assembly.Save("LazyLoaded.dll");
             File.WriteAllText(Path.Combine(Server.Root, "validated.txt"), "validated");
             File.Copy(Path.Combine(Server.Root, "validated.txt"), Local("validated.txt"), true);
+            File.WriteAllText(Path.Combine(Server.Root, "unhashed.txt"), "unhashed");
             File.WriteAllText(Local(ApplicationDeployment.DeploymentManifestName), Manifest(new Version(1, 0, 0), ""));
         }
 
@@ -42,12 +43,12 @@ namespace Peldevio.Tests
             return HashCalculators.SHA256.CalculateHash(File.ReadAllBytes(path));
         }
 
-        /// <summary>A manifest of the root folder (the lazy assembly, validated.txt and the given entries) and other folders.</summary>
+        /// <summary>A manifest of the root folder (the lazy assembly, validated.txt, unhashed.txt without identity and the given entries) and other folders.</summary>
         public string Manifest(Version version, string entries, string folders = "")
         {
             return "<deployment xmlns='urn:schemas-pritator-com:deploymentmanifest' version='" + version + "' deploymentUri='" + Server.Address + "'>" +
                    "<folders><folder relativePath='\\'><assembly name='LazyLoaded.dll' version='1.0.0' lazy='true' />" +
-                   "<file name='validated.txt'><identity hash='" + Hash(Path.Combine(Server.Root, "validated.txt")) + "' hashType='sha256' /></file>" +
+                   "<file name='validated.txt'><identity hash='" + Hash(Path.Combine(Server.Root, "validated.txt")) + "' hashType='sha256' /></file><file name='unhashed.txt' />" +
                    entries + "</folder>" + folders + "</folders></deployment>";
         }
 
@@ -90,21 +91,24 @@ namespace Peldevio.Tests
         public void FromDirectoryMakesAManifestThatFromFileAccepts()
         {
             var folder = TestSupport.NewTemporaryDirectory();
+            var name = Path.GetFileName(folder);
             File.WriteAllText(Path.Combine(folder, "readme.txt"), "text");
-            Directory.CreateDirectory(Path.Combine(folder, "sub"));
-            File.Copy(typeof(DeploymentManifest).Assembly.Location, Path.Combine(folder, "sub", "Library.dll"));
+            // A sub-folder whose name holds the root folder's name keeps it.
+            Directory.CreateDirectory(Path.Combine(folder, "sub" + name));
+            File.Copy(typeof(DeploymentManifest).Assembly.Location, Path.Combine(folder, "sub" + name, "Library.dll"));
 
-            var manifest = DeploymentManifest.FromDirectory(folder, true, HashCalculators.SHA256);
+            Environment.CurrentDirectory = Path.GetDirectoryName(folder);
+            var manifest = DeploymentManifest.FromDirectory(name, true, HashCalculators.SHA256);
             manifest.Deployment.DeploymentUri = new Uri("http://127.0.0.1:8000/");
             var file = Path.Combine(folder, "app.deployment.manifest");
             using (var writer = XmlWriter.Create(file, DeploymentManifest.RecommendedWriterSettings)) manifest.WriteTo(writer);
 
             var loaded = DeploymentManifest.FromFile(file).Deployment;
             var root = loaded.Folders.Single(f => f.RelativePath == "\\");
-            var sub = loaded.Folders.Single(f => f.RelativePath == "\\sub");
+            var sub = loaded.Folders.Single(f => f.RelativePath == "\\sub" + name);
             Assert.Equal(Hash(Path.Combine(folder, "readme.txt")), root.Files.Single().Identity.Hash);
             Assert.Equal("http://127.0.0.1:8000/readme.txt", root.Files.Single().ResolveUri().ToString());
-            Assert.Equal("http://127.0.0.1:8000/sub/Library.dll", sub.Assemblies.Single().ResolveUri().ToString());
+            Assert.Equal("http://127.0.0.1:8000/sub" + name + "/Library.dll", sub.Assemblies.Single().ResolveUri().ToString());
             Assert.Equal(typeof(DeploymentManifest).Assembly.GetName().Version.ToString(3), sub.Assemblies.Single().Version.ToString(3));
         }
 
@@ -145,6 +149,7 @@ namespace Peldevio.Tests
         public void UpdateReplacesChangedFilesAndWritesTheNewManifest()
         {
             File.WriteAllText(DeploymentFixture.Local("update.txt"), "old");
+            File.WriteAllText(DeploymentFixture.Local("unhashed.txt"), "old");
             File.Delete(DeploymentFixture.Local("added.txt"));
             if (Directory.Exists(DeploymentFixture.Local("nested"))) Directory.Delete(DeploymentFixture.Local("nested"), true);
             var nested = "<folder relativePath='\\nested\\deeper'>" + _fixture.ServeFile("file.txt", "nested", Path.Combine("nested", "deeper")) + "</folder>";
@@ -154,6 +159,7 @@ namespace Peldevio.Tests
 
             Assert.Equal("new", File.ReadAllText(DeploymentFixture.Local("update.txt")));
             Assert.Equal("added", File.ReadAllText(DeploymentFixture.Local("added.txt")));
+            Assert.Equal("unhashed", File.ReadAllText(DeploymentFixture.Local("unhashed.txt")));
             Assert.Equal("nested", File.ReadAllText(DeploymentFixture.Local(Path.Combine("nested", "deeper", "file.txt"))));
             Assert.Equal(next, ApplicationDeployment.Current.CurrentVersion);
             Assert.Equal(next, ApplicationDeployment.GetLocalDeploymentManifest().Deployment.Version);
@@ -179,8 +185,10 @@ namespace Peldevio.Tests
         public void ValidateDownloadsMissingAndCorruptedFilesAgain()
         {
             File.WriteAllText(DeploymentFixture.Local("validated.txt"), "corrupted");
+            File.WriteAllText(DeploymentFixture.Local("unhashed.txt"), "changed");
             ApplicationDeployment.Current.Validate();
             Assert.Equal("validated", File.ReadAllText(DeploymentFixture.Local("validated.txt")));
+            Assert.Equal("unhashed", File.ReadAllText(DeploymentFixture.Local("unhashed.txt")));
 
             File.Delete(DeploymentFixture.Local("validated.txt"));
             ApplicationDeployment.Current.Validate();

@@ -62,7 +62,7 @@ namespace Peldevio.Guardian.Deployment.Manifest.Mappings {
         __logger.Trace("Processing directory {0}".F(relativePath));
 
         // Manifests separate folders with backslashes, whatever the system that made them.
-        var relativePathFromRoot = relativePath.Replace(rootPath, string.Empty).Replace(Path.DirectorySeparatorChar, '\\');
+        var relativePathFromRoot = relativePath.Substring(rootPath.Length).Replace(Path.DirectorySeparatorChar, '\\');
         if (string.IsNullOrWhiteSpace(relativePathFromRoot)) { relativePathFromRoot = @"\"; }
 
         var assemblyCount = 0;

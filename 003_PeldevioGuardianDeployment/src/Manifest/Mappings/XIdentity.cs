@@ -28,9 +28,9 @@ namespace Peldevio.Guardian.Deployment.Manifest.Mappings {
     /// </summary>
     /// <param name="element">The <see cref="XElement" /> instance to cast.</param>
     /// <returns>
-    /// A new <see cref="XIdentity" /> wrapping the element.
+    /// A new <see cref="XIdentity" /> wrapping the element, or <c>null</c> if the element is <c>null</c>.
     /// </returns>
-    public static explicit operator XIdentity(XElement element) { return new XIdentity(element); }
+    public static explicit operator XIdentity(XElement element) { return element == null ? null : new XIdentity(element); }
 
     /// <summary>
     /// Returns a <see cref="String"/> containing the hash of this identity.
