@@ -51,11 +51,18 @@ namespace Peldevio.Tests
         [Fact]
         public void MimeHeadersParseValueAndAttributes()
         {
-            var header = MimeHeader.ParseHeader("Content-Type: multipart/form-data; boundary=xyz");
+            var header = MimeHeader.ParseHeader("Content-Type: multipart/form-data; boundary=----=_Part_12; charset=utf-8");
             Assert.Equal("Content-Type", header.Name);
             Assert.Equal("multipart/form-data", header.Value);
-            Assert.Equal("xyz", header.Attributes["boundary"]);
-            Assert.Equal("", MimeHeader.ParseHeader("X: a=b").Value);
+            Assert.Equal("----=_Part_12", header.Attributes["boundary"]);
+            Assert.Equal("multipart/form-data;boundary=----=_Part_12; charset=utf-8", header.ToString());
+            var again = MimeHeader.ParseHeader("Content-Type: multipart/form-data; charset=utf-8; boundary=----=_Part_12");
+            Assert.True(header == again);
+            Assert.Equal(header.GetHashCode(), again.GetHashCode());
+            Assert.NotEqual(header, MimeHeader.ParseHeader("Content-Type: multipart/form-data; boundary=x; charset=utf-8"));
+            var attributeOnly = MimeHeader.ParseHeader("X: a=b=c");
+            Assert.Equal("", attributeOnly.Value);
+            Assert.Equal("b=c", attributeOnly.Attributes["a"]);
             Assert.Throws<Exception>(() => MimeHeader.ParseHeader("no colon"));
 
             var headers = new MimeHeaders { { "Content-Length", "1" } };

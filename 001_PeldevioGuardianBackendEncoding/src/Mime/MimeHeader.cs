@@ -38,13 +38,13 @@ namespace Peldevio.Guardian.Backend.Encoding.Mime
                 }
                 foreach (string attr in attrs)
                 {
-                    string[] attrParts = attr.Split('=');
+                    string[] attrParts = attr.Split(new[] { '=' }, 2);
                     attributes.Add(attrParts[0].Trim(), attrParts[1].Trim());
                 }
             }
             else if (header.Contains("="))
             {
-                string[] attrParts = header.Split('=');
+                string[] attrParts = header.Split(new[] { '=' }, 2);
                 attributes.Add(attrParts[0].Trim(), attrParts[1].Trim());
                 value = String.Empty;
             }
@@ -91,7 +91,7 @@ namespace Peldevio.Guardian.Backend.Encoding.Mime
             {
                 int hashCode = (_name != null ? _name.GetHashCode() : 0);
                 hashCode = (hashCode * 397) ^ (_value != null ? _value.GetHashCode() : 0);
-                hashCode = (hashCode * 397) ^ (_attributes != null ? _attributes.GetHashCode() : 0);
+                hashCode = (hashCode * 397) ^ (_attributes != null ? _attributes.Sum(a => a.Key.GetHashCode() ^ a.Value.GetHashCode()) : 0);
                 return hashCode;
             }
         }
@@ -115,7 +115,7 @@ namespace Peldevio.Guardian.Backend.Encoding.Mime
                 sb.Append(";");
                 foreach (KeyValuePair<string, string> attribute in _attributes)
                 {
-                    sb.Append("{0}={1}, ".F(attribute.Key, attribute.Value));
+                    sb.Append("{0}={1}; ".F(attribute.Key, attribute.Value));
                 }
                 sb.Remove(sb.Length - 2, 2);
             }
@@ -125,7 +125,7 @@ namespace Peldevio.Guardian.Backend.Encoding.Mime
         public bool Equals(MimeHeader other)
         {
             if (ReferenceEquals(null, other)) return false;
-            return _name == other._name && _value == other._value && _attributes == other._attributes;
+            return _name == other._name && _value == other._value && _attributes.Count == other._attributes.Count && !_attributes.Except(other._attributes).Any();
         }
     }
 }
