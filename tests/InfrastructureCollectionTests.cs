@@ -160,6 +160,7 @@ namespace Peldevio.Tests
             var strings = new DelegatingCollection<string, object>(inner) { "a" };
             Assert.Equal(new object[] { "a" }, inner);
             Assert.True(strings.Contains("a"));
+            Assert.Equal(new[] { "a" }, strings.ToList());
         }
     }
 }

@@ -178,6 +178,15 @@ namespace Peldevio.Tests
             Assert.Equal("a", items.Single().Name);
             Assert.True(list.ContainsElement("other"));
             Assert.Equal(2, list.Elements().Count());
+            items.Add(new Item(new XElement("item", new XAttribute("name", "b"))));
+            var copied = items.ToList();
+            Assert.Equal(new[] { "a", "b" }, copied.Select(i => i.Name));
+            Assert.True(items.Remove(copied[0]));
+            Assert.False(items.Remove(copied[0]));
+            Assert.Equal("b", items.Single().Name);
+            items.Clear();
+            Assert.Empty(items);
+            Assert.True(list.ContainsElement("other"));
         }
 
         [Fact]

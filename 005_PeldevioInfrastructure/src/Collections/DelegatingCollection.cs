@@ -42,7 +42,8 @@ namespace Peldevio.Infrastructure.Collections
 
         public void CopyTo(TSelf[] array, int arrayIndex)
         {
-            throw new NotSupportedException("DelegatingCollection does not support CopyTo.");
+            foreach (var item in this)
+                array[arrayIndex++] = item;
         }
 
         public bool Remove(TSelf item)

@@ -119,7 +119,7 @@ namespace Peldevio.Infrastructure.Xml
 
             /// <summary>
             /// Only children of _container whose name equals _name are visible through this
-            /// collection. Other nodes are ignored except by Clear.
+            /// collection. Other nodes are ignored.
             /// </summary>
             private readonly XContainer _container;
             private readonly XName _name;
@@ -182,9 +182,8 @@ namespace Peldevio.Infrastructure.Xml
 
             public void Clear()
             {
-                // Removes every child node of the container, including text and elements with
-                // other names. For the example above, all three children are removed.
-                _container.RemoveNodes();
+                // Removes the children named _name only. For the example above, other stays.
+                _container.Elements(_name).Remove();
             }
 
             public bool Contains(T item)
@@ -196,16 +195,16 @@ namespace Peldevio.Infrastructure.Xml
 
             public void CopyTo(T[] array, int arrayIndex)
             {
-                // Copying into an array is not supported, so LINQ's ToArray and ToList on this
-                // collection throw NotSupportedException.
-                throw new NotSupportedException();
+                foreach (var item in this)
+                    array[arrayIndex++] = item;
             }
 
             public bool Remove(T item)
             {
-                // Removal through the collection is not supported; callers must remove the
-                // XElement itself.
-                throw new NotSupportedException();
+                if (!Contains(item))
+                    return false;
+                item.InnerElement.Remove();
+                return true;
             }
 
             public int Count
@@ -217,8 +216,7 @@ namespace Peldevio.Infrastructure.Xml
 
             public bool IsReadOnly
             {
-                // Reported as writable because Add and Clear change the underlying XML, even
-                // though CopyTo and Remove throw.
+                // Reported as writable because Add, Remove and Clear change the underlying XML.
                 get { return false; }
             }
 
