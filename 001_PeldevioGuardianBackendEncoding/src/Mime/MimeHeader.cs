@@ -91,7 +91,7 @@ namespace Peldevio.Guardian.Backend.Encoding.Mime
             {
                 int hashCode = (_name != null ? _name.GetHashCode() : 0);
                 hashCode = (hashCode * 397) ^ (_value != null ? _value.GetHashCode() : 0);
-                hashCode = (hashCode * 397) ^ (_attributes != null ? _attributes.Sum(a => a.Key.GetHashCode() ^ a.Value.GetHashCode()) : 0);
+                hashCode = (hashCode * 397) ^ (_attributes != null ? _attributes.Aggregate(0, (hash, a) => hash ^ a.Key.GetHashCode() ^ a.Value.GetHashCode()) : 0);
                 return hashCode;
             }
         }
