@@ -64,6 +64,7 @@ namespace Peldevio.Tests
             Assert.Equal("", attributeOnly.Value);
             Assert.Equal("b=c", attributeOnly.Attributes["a"]);
             Assert.Throws<Exception>(() => MimeHeader.ParseHeader("no colon"));
+            Assert.Equal("utf-8", MimeHeader.ParseHeader("Content-Type: text/plain; charset=utf-8;").Attributes["charset"]);
 
             var headers = new MimeHeaders { { "Content-Length", "1" } };
             headers["content-length"] = "2";
@@ -93,6 +94,7 @@ namespace Peldevio.Tests
         {
             using (var key = Registry.ClassesRoot.CreateSubKey(".pgtest")) key.SetValue("Content-Type", "application/x-pgtest");
             Assert.Equal("application/x-pgtest", MimeRegistry.GetContentTypeFromFile("/some/file.pgtest"));
+            Assert.Equal("application/octet-stream", MimeRegistry.GetContentTypeFromFile("/some/file.pgunknown"));
         }
 
         [Fact]

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net;
 using System.Reflection;
 using System.Reflection.Emit;
+using System.Threading;
 using System.Xml;
 using Peldevio.Guardian.Core;
 using Peldevio.Guardian.Deployment;
@@ -25,6 +26,7 @@ namespace Peldevio.Tests
             var assembly = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("LazyLoaded"), AssemblyBuilderAccess.Save, Server.Root);
             assembly.DefineDynamicModule("LazyLoaded.dll", "LazyLoaded.dll").DefineType("LazyLoaded.Marker", TypeAttributes.Public).CreateType();
             assembly.Save("LazyLoaded.dll");
+            File.Copy(Path.Combine(Server.Root, "LazyLoaded.dll"), Path.Combine(Server.Root, "Tampered.dll"));
             File.WriteAllText(Path.Combine(Server.Root, "validated.txt"), "validated");
             File.Copy(Path.Combine(Server.Root, "validated.txt"), Local("validated.txt"), true);
             File.WriteAllText(Path.Combine(Server.Root, "unhashed.txt"), "unhashed");
@@ -43,13 +45,20 @@ namespace Peldevio.Tests
             return HashCalculators.SHA256.CalculateHash(File.ReadAllBytes(path));
         }
 
-        /// <summary>A manifest of the root folder (the lazy assembly, validated.txt, unhashed.txt without identity and the given entries) and other folders.</summary>
+        /// <summary>A manifest of the root folder (the lazy assembly, a lazy Tampered.dll whose identity does not match it,
+        /// validated.txt, unhashed.txt without identity and the given entries) and other folders.</summary>
         public string Manifest(Version version, string entries, string folders = "")
         {
             return "<deployment xmlns='urn:schemas-pritator-com:deploymentmanifest' version='" + version + "' deploymentUri='" + Server.Address + "'>" +
-                   "<folders><folder relativePath='\\'><assembly name='LazyLoaded.dll' version='1.0.0' lazy='true' />" +
-                   "<file name='validated.txt'><identity hash='" + Hash(Path.Combine(Server.Root, "validated.txt")) + "' hashType='sha256' /></file><file name='unhashed.txt' />" +
+                   "<folders><folder relativePath='\\'><assembly name='LazyLoaded.dll' version='1.0.0' lazy='true'>" + Identity("LazyLoaded.dll") + "</assembly>" +
+                   "<assembly name='Tampered.dll' version='1.0.0' lazy='true'>" + Identity("validated.txt") + "</assembly>" +
+                   "<file name='validated.txt'>" + Identity("validated.txt") + "</file><file name='unhashed.txt' />" +
                    entries + "</folder>" + folders + "</folders></deployment>";
+        }
+
+        private string Identity(string name)
+        {
+            return "<identity hash='" + Hash(Path.Combine(Server.Root, name)) + "' hashType='sha256' />";
         }
 
         /// <summary>Serves a manifest one version above the deployed copy's, with the given entries.</summary>
@@ -138,11 +147,16 @@ namespace Peldevio.Tests
             Assert.True(deployment.IsUpdateAvailable);
             Assert.Equal(next, deployment.LatestVersion);
 
+            // The check runs at once, on another thread than the one that adds the handler.
             Version announced = null;
-            Action<Version> handler = version => announced = version;
+            var thread = Thread.CurrentThread;
+            var heard = new ManualResetEvent(false);
+            Action<Version> handler = version => { announced = version; thread = Thread.CurrentThread; heard.Set(); };
             deployment.UpdateAvailable += handler;
+            Assert.True(heard.WaitOne(10000));
             deployment.UpdateAvailable -= handler;
             Assert.Equal(next, announced);
+            Assert.NotSame(Thread.CurrentThread, thread);
         }
 
         [Fact]
@@ -182,6 +196,20 @@ namespace Peldevio.Tests
         }
 
         [Fact]
+        public void AnUpdateThatWritesOutsideTheDeploymentFolderIsRefused()
+        {
+            var outside = Path.GetFullPath(DeploymentFixture.Local(Path.Combine("..", "escaped.txt")));
+            File.Delete(outside);
+            var current = ApplicationDeployment.Current.CurrentVersion;
+            _fixture.ServeNextVersion(_fixture.ServeFile("escaped.txt", "escaped").Replace("'escaped.txt'", "'../escaped.txt'"));
+
+            Assert.Throws<MalformedManifestException>(() => ApplicationDeployment.Current.Update());
+
+            Assert.False(File.Exists(outside));
+            Assert.Equal(current, ApplicationDeployment.Current.CurrentVersion);
+        }
+
+        [Fact]
         public void ValidateDownloadsMissingAndCorruptedFilesAgain()
         {
             File.WriteAllText(DeploymentFixture.Local("validated.txt"), "corrupted");
@@ -201,6 +229,7 @@ namespace Peldevio.Tests
             var assembly = ApplicationDeployment.Current.ResolveAssembly("LazyLoaded, Version=1.0.0.0");
             Assert.NotNull(assembly.GetType("LazyLoaded.Marker"));
             Assert.Throws<DeploymentException>(() => ApplicationDeployment.Current.ResolveAssembly("NotListed, Version=1.0.0.0"));
+            Assert.Throws<DeploymentException>(() => ApplicationDeployment.Current.ResolveAssembly("Tampered, Version=1.0.0.0"));
         }
 
         [Fact]
@@ -208,12 +237,14 @@ namespace Peldevio.Tests
         {
             TestSupport.CaptureOutput(() => Peldevio.Guardian.Program.Main(new string[0]));
             Assert.Equal("LazyLoaded", Assembly.Load("LazyLoaded").GetName().Name);
+            // A name that the deployment cannot resolve fails as any missing assembly does.
+            Assert.Throws<FileNotFoundException>(() => Assembly.Load("NotListed"));
 
             var manifest = DeploymentFixture.Local(ApplicationDeployment.DeploymentManifestName);
             File.Move(manifest, manifest + ".away");
             try
             {
-                Assert.Throws<InvalidOperationException>(() => Assembly.Load("NotDeployedAnywhere"));
+                Assert.Throws<FileNotFoundException>(() => Assembly.Load("NotDeployedAnywhere"));
             }
             finally
             {
@@ -227,7 +258,8 @@ namespace Peldevio.Tests
             File.Delete(DeploymentFixture.Local("by-service.txt"));
             var next = _fixture.ServeNextVersion(_fixture.ServeFile("by-service.txt", "from the updater"));
             var original = Console.In;
-            Console.SetIn(new StringReader(""));
+            // Stops the service once the update, which runs on another thread, is applied.
+            Console.SetIn(new ActingReader(() => SpinWait.SpinUntil(() => ApplicationDeployment.Current.CurrentVersion == next, 10000)));
             try
             {
                 TestSupport.CaptureOutput(() => Assert.Equal(0, ServiceDebugConsole.StartDebugging(new UpdaterService(), new string[0])));

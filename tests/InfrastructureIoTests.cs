@@ -161,6 +161,13 @@ namespace Peldevio.Tests
                 Assert.Equal(16, buffer.Length);
                 pool.Release(buffer);
             }
+            var root = TestSupport.NewTemporaryDirectory();
+            foreach (var folder in new[] { "keep", "skip" })
+            {
+                Directory.CreateDirectory(Path.Combine(root, folder));
+                File.WriteAllText(Path.Combine(root, folder, "a.txt"), "a");
+            }
+            Assert.Equal(new[] { Path.Combine(root, "keep") }, DirectoryStructure.MatchStructure(DirectoryStructure.FromContents("a.txt"), root, "keep*", 1.0f));
             Assert.Contains("urn:schemas-pritator-com:deploymentmanifest", typeof(Peldevio.Guardian.Deployment.DeploymentException).Assembly.GetTextResource("Peldevio.Guardian.Deployment.Manifest.DeploymentManifest.xsd", Encoding.UTF8));
         }
 

@@ -79,6 +79,9 @@ namespace Peldevio.Tests
         {
             Assert.Equal("a-1", "{0}-{1}".F("a", 1));
             Assert.Equal("abc...", "abcdefgh".Truncate(6));
+            Assert.True("http://a.example/page".IsValidUrl());
+            Assert.False("see http://a.example/page here".IsValidUrl());
+            Assert.Equal("", new string[0].CommaDeliminated());
             Assert.Equal(TimeSpan.FromMinutes(90), 90.Minutes());
             Assert.Equal(new[] { new[] { 1, 2 }, new[] { 3 } }, new[] { 1, 2, 3 }.Clump(2).Select(c => c.ToArray()).ToArray());
             Assert.Throws<ArgumentException>(() => Ensure.NotNull(null));
@@ -175,10 +178,19 @@ namespace Peldevio.Tests
             registration.Dispose();
             fireable.FireEvent("two");
 
+            // A listener may unregister itself from within its callback; the others still hear the event.
+            IDisposable self = null;
+            self = fireable.RegisterListener(value => self.Dispose());
+            fireable.RegisterListener(received.Add);
+            fireable.FireEvent("three");
+            fireable.FireEvent("four");
+
             var subject = new Subject<string>();
-            subject.ToEvent().RegisterListener(received.Add);
-            subject.OnNext("three");
-            Assert.Equal(new[] { "one", "three" }, received);
+            var adapter = subject.ToEvent();
+            self = adapter.RegisterListener(value => self.Dispose());
+            adapter.RegisterListener(received.Add);
+            subject.OnNext("five");
+            Assert.Equal(new[] { "one", "three", "four", "five" }, received);
         }
 
         [Fact]

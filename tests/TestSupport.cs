@@ -46,15 +46,19 @@ namespace Peldevio.Tests
         /// <summary>Maps each byte to one char, so binary answers compare whole.</summary>
         public static readonly Encoding Latin1 = Encoding.GetEncoding(28591);
 
-        /// <summary>Sends one GET for an absolute URL through an HTTP proxy and returns the whole answer.</summary>
-        public static string GetThroughProxy(int proxyPort, string url)
+        /// <summary>Sends one GET for an absolute URL through an HTTP proxy and returns the whole answer.
+        /// With split, the headers go in two writes, a moment apart.</summary>
+        public static string GetThroughProxy(int proxyPort, string url, bool split = false)
         {
             using (var client = new TcpClient("127.0.0.1", proxyPort))
             {
                 var uri = new Uri(url);
                 var request = Encoding.ASCII.GetBytes("GET " + url + " HTTP/1.1\r\nHost: " + uri.Authority + "\r\nProxy-Connection: close\r\n\r\n");
                 var stream = client.GetStream();
-                stream.Write(request, 0, request.Length);
+                var first = split ? request.Length / 2 : request.Length;
+                stream.Write(request, 0, first);
+                if (split) Thread.Sleep(300);
+                stream.Write(request, first, request.Length - first);
                 stream.ReadTimeout = 10000;
                 return new StreamReader(stream, Latin1).ReadToEnd();
             }

@@ -21,23 +21,24 @@ namespace Peldevio.Tests
             var proxyPort = TestSupport.FreePort();
 
             using (var origin = new StaticServer(root))
-            using (var central = new CentralServer("blocked.example", origin.Address + "secret.html"))
+            using (var central = new CentralServer("blocked.example", origin.Address + "secret.html?from=" + origin.Address.Authority))
             using (FilteringProxy.Start(new IPEndPoint(IPAddress.Loopback, proxyPort), central.Address, deviceCode))
             {
                 var allowed = TestSupport.GetThroughProxy(proxyPort, origin.Address + "index.html");
                 Assert.StartsWith("HTTP/1.1 200", allowed);
                 Assert.EndsWith("hello from the origin", allowed);
+                Assert.EndsWith("hello from the origin", TestSupport.GetThroughProxy(proxyPort, origin.Address + "index.html", true));
                 for (var i = 0; i < 5; i++)
                     Assert.EndsWith("\r\n\r\n" + TestSupport.Latin1.GetString(large), TestSupport.GetThroughProxy(proxyPort, origin.Address + "large.bin"));
 
-                foreach (var blocked in new[] { origin.Address + "secret.html", "http://blocked.example/any" })
+                foreach (var blocked in new[] { origin.Address + "secret.html?from=" + origin.Address.Authority, "http://blocked.example/any" })
                 {
                     var answer = TestSupport.GetThroughProxy(proxyPort, blocked);
                     Assert.StartsWith("HTTP/1.1 404 ", answer);
                     Assert.EndsWith("\r\n\r\n", answer);
                 }
 
-                Assert.Equal(8, central.LinesContaining("deviceCode=" + deviceCode, 8).Length);
+                Assert.Equal(9, central.LinesContaining("deviceCode=" + deviceCode, 9).Length);
             }
         }
     }

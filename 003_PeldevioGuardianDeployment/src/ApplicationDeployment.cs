@@ -9,6 +9,7 @@ using Peldevio.Guardian.Deployment.Manifest;
 using Peldevio.Guardian.Deployment.Updates;
 using Peldevio.Guardian.Deployment.Validation;
 using Peldevio.Infrastructure;
+using Peldevio.Infrastructure.Mathematics.Hashing;
 
 namespace Peldevio.Guardian.Deployment {
   public sealed class ApplicationDeployment {
@@ -163,6 +164,10 @@ namespace Peldevio.Guardian.Deployment {
 
             var targetUri = target.ResolveUri();
             var stream = _communicator.StreamFile(targetUri).ToArray();
+            // Only code whose hash matches the identity in the local manifest is loaded.
+            if (target.Identity == null || HashCalculators.Select(target.Identity.HashType).CalculateHash(stream) != target.Identity.Hash) {
+              throw new DeploymentException("The assembly {0} does not match its identity in the deployment manifest.".F(fileName));
+            }
             __assemblyCache[assemblyName] = Assembly.Load(stream);
           }
         }

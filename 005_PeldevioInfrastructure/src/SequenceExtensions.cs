@@ -83,7 +83,7 @@ namespace Peldevio.Infrastructure
 
         public static string CommaDeliminated(this IEnumerable<string> source)
         {
-            return source.Aggregate((a, b) => "{0},{1}".F(a, b));
+            return string.Join(",", source);
         }
     }
 }

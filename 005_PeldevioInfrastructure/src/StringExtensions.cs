@@ -6,7 +6,7 @@ namespace Peldevio.Infrastructure
     {
         public static bool IsValidUrl(this string url)
         {
-            var regex = new Regex(@"http(s)?://([\w-]+\.)+[\w-]+(/[\w- ./?%&=]*)?");
+            var regex = new Regex(@"^http(s)?://([\w-]+\.)+[\w-]+(/[\w- ./?%&=]*)?$");
             return regex.IsMatch(url);
         }
 

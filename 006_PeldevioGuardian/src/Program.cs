@@ -103,8 +103,9 @@ namespace Peldevio.Guardian
         {
             string assemblyName = args.Name;
 
-            // Outside a deployed application no resolution is attempted, and the lookup fails with
-            // InvalidOperationException.
+            // Outside a deployed application no resolution is attempted. A name that the deployment
+            // cannot resolve gives null, so the runtime's own lookup fails as usual (optional
+            // probes, such as satellite resource assemblies, fail quietly).
             if (ApplicationDeployment.IsDeployed)
             {
                 try
@@ -114,13 +115,11 @@ namespace Peldevio.Guardian
                 catch (DeploymentException ex)
                 {
                     Console.Error.WriteLine("An error occurred whilst resolving a deployed assembly. {0}", ex);
-                    // The error is logged and then rethrown unchanged, so the failing load still
-                    // sees the original exception.
-                    throw;
+                    return null;
                 }
             }
 
-            throw new InvalidOperationException("Cannot load the specified assembly: " + assemblyName);
+            return null;
         }
     }
 }

@@ -34,12 +34,14 @@ namespace Peldevio.Guardian.Backend.Encoding.Mime
 
         public static string GetPostParameters(IEnumerable<KeyValuePair<string, string>> parameters)
         {
-            return parameters.Select(pair => "{0}={1}".F(Uri.EscapeDataString(pair.Key), Uri.EscapeDataString(pair.Value))).Aggregate((a, b) => "{0}&{1}".F(a, b));
+            return String.Join("&", parameters.Select(pair => "{0}={1}".F(Uri.EscapeDataString(pair.Key), Uri.EscapeDataString(pair.Value))));
         }
 
         public static System.Text.Encoding GetEncoding(string contentType)
         {
-            return System.Text.Encoding.GetEncoding(contentType);
+            // A full content type names its encoding in the charset parameter.
+            string charset = contentType.Split(';').Select(part => part.Trim()).FirstOrDefault(part => part.StartsWith("charset=", StringComparison.OrdinalIgnoreCase));
+            return System.Text.Encoding.GetEncoding(charset == null ? contentType : charset.Substring("charset=".Length).Trim('"'));
         }
 
         public static string GetPostParametersEnd(string boundary)

@@ -30,7 +30,7 @@ namespace Peldevio.Guardian.Backend.Encoding.Mime
             // Parse value and attributes
             if (header.Contains(";"))
             {
-                List<string> attrs = header.Split(';').ToList();
+                List<string> attrs = header.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).ToList();
                 if (!attrs[0].Contains("="))
                 {
                     value = attrs[0];

@@ -15,7 +15,8 @@ namespace Peldevio.Guardian.Backend.Encoding.Mime
         public static string GetContentTypeFromExtension(string filename)
         {
             RegistryKey rk = Registry.ClassesRoot.OpenSubKey(filename);
-            return rk.GetValue("Content-Type").ToString();
+            object contentType = rk == null ? null : rk.GetValue("Content-Type");
+            return contentType == null ? "application/octet-stream" : contentType.ToString();
         }
     }
 }

@@ -136,8 +136,8 @@ namespace Peldevio.Guardian.Deployment.Internal
                                                          PollNow();
                                                      });
 
-            // Immediately prompt a poll
-            PollNow();
+            // Immediately prompt a poll, off the caller's thread
+            ThreadPool.QueueUserWorkItem(_ => PollNow());
         }
 
         private void PollNow()

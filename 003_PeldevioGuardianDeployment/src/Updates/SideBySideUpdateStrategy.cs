@@ -24,8 +24,8 @@ namespace Peldevio.Guardian.Deployment.Updates
             {
                 Logger.Trace("Checking version of " + assemblyPath);
                 var versionString = FileVersionInfo.GetVersionInfo(assemblyPath).FileVersion;
-                var version = Version.Parse(versionString);
-                if (version >= assembly.Version)
+                Version version;
+                if (Version.TryParse(versionString, out version) && version >= assembly.Version)
                 {
                     Logger.Trace(assemblyPath + " is already up-to-date.");
                     return;

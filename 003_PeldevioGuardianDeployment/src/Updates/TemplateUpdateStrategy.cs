@@ -25,6 +25,16 @@ namespace Peldevio.Guardian.Deployment.Updates
                        : false;
         }
 
+        protected static string InsideDeployment(string path)
+        {
+            // A path from a downloaded manifest must stay inside the deployment folder.
+            var root = Path.GetFullPath(Environment.CurrentDirectory).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            var fullPath = Path.GetFullPath(path);
+            if (!(fullPath + Path.DirectorySeparatorChar).StartsWith(root, StringComparison.Ordinal))
+                throw new MalformedManifestException("The path " + path + " lies outside the deployment folder.");
+            return fullPath;
+        }
+
         #endregion
 
         #region Protected Methods
@@ -41,7 +51,7 @@ namespace Peldevio.Guardian.Deployment.Updates
             string assemblyPath;
             foreach (var assembly in folder.Assemblies)
             {
-                assemblyPath = Path.Combine(folderPath, assembly.AssemblyName);
+                assemblyPath = InsideDeployment(Path.Combine(folderPath, assembly.AssemblyName));
                 UpdateAssembly(assembly, assemblyPath, folderPath, communicator);
             }
         }
@@ -51,7 +61,7 @@ namespace Peldevio.Guardian.Deployment.Updates
             string filePath;
             foreach (var file in folder.Files)
             {
-                filePath = Path.Combine(folderPath, file.FileName);
+                filePath = InsideDeployment(Path.Combine(folderPath, file.FileName));
                 UpdateFile(file, filePath, folderPath, communicator);
             }
         }
@@ -65,7 +75,7 @@ namespace Peldevio.Guardian.Deployment.Updates
             string folderPath;
             foreach (var folder in manifest.Deployment.Folders)
             {
-                folderPath = Path.Combine(Environment.CurrentDirectory, folder.RelativePath.TrimStart('.', '\\').Replace('\\', Path.DirectorySeparatorChar));
+                folderPath = InsideDeployment(Path.Combine(Environment.CurrentDirectory, folder.RelativePath.TrimStart('.', '\\').Replace('\\', Path.DirectorySeparatorChar)));
                 if (!Directory.Exists(folderPath))
                 {
                     Logger.Trace("Creating folder " + folderPath);

@@ -85,11 +85,12 @@ namespace Peldevio.Guardian.Modules.Web.Proxy
 
                     if (requestPath.StartsWith("http://"))
                     {
-                        index = requestPath.IndexOf('/', 0) + 1;
-                        requestPath = requestPath.Remove(0, index);
+                        // Drops the scheme and the authority, so only the path and query remain.
+                        index = requestPath.IndexOf('/', "http://".Length);
+                        requestPath = index < 0 ? String.Empty : requestPath.Remove(0, index);
                     }
 
-                    requestPath = requestPath.Replace(host, "").TrimStart('/');
+                    requestPath = requestPath.TrimStart('/');
 
                     var requestUri = new Uri("http://{0}/{1}".F(host, requestPath), UriKind.Absolute);
 

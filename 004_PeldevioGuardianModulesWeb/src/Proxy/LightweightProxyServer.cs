@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Net;
+using System.Text;
 
 using Common.Logging;
 
@@ -75,11 +76,19 @@ namespace Peldevio.Guardian.Modules.Web.Proxy
 
             try
             {
-                int read = clientConnection.Read(buffer, 0, buffer.Length);
+                int read = 0, count;
+
+                // Reads until the headers are whole, growing the buffer when they fill it.
+                while ((count = clientConnection.Read(buffer, read, buffer.Length - read)) > 0)
+                {
+                    read += count;
+                    if (Encoding.ASCII.GetString(buffer, 0, read).Contains("\r\n\r\n")) break;
+                    if (read == buffer.Length) Array.Resize(ref buffer, buffer.Length * 2);
+                }
 
                 if (read > 0)
                 {
-                    using (var stream = new MemoryStream(buffer, 0, buffer.Length, false, false))
+                    using (var stream = new MemoryStream(buffer, 0, read, false, false))
                     {
                         HttpRequest request;
 

@@ -93,7 +93,7 @@ namespace Peldevio.Infrastructure.Caching
             private long _loadExceptionCount;
             public long LoadExceptionCount { get { return _loadExceptionCount; } }
 
-            private int _totalLoadTimeMs;
+            private long _totalLoadTimeMs;
             public TimeSpan TotalLoadTime { get { return _totalLoadTimeMs.Milliseconds(); } }
 
             private long _evictionCount;
@@ -112,13 +112,13 @@ namespace Peldevio.Infrastructure.Caching
             public void RecordLoadSuccesses(long successes, TimeSpan loadTime)
             {
                 System.Threading.Interlocked.Add(ref _loadSuccessCount, successes);
-                System.Threading.Interlocked.Add(ref _totalLoadTimeMs, (int) loadTime.TotalMilliseconds);
+                System.Threading.Interlocked.Add(ref _totalLoadTimeMs, (long) loadTime.TotalMilliseconds);
             }
 
             public void RecordLoadExceptions(long exceptions, TimeSpan loadTime)
             {
                 System.Threading.Interlocked.Add(ref _loadExceptionCount, exceptions);
-                System.Threading.Interlocked.Add(ref _totalLoadTimeMs, (int) loadTime.TotalMilliseconds);
+                System.Threading.Interlocked.Add(ref _totalLoadTimeMs, (long) loadTime.TotalMilliseconds);
             }
 
             public void RecordEvictions(long evictions)

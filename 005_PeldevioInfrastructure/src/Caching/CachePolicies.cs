@@ -39,7 +39,8 @@ namespace Peldevio.Infrastructure.Caching
 
             public bool IsExpired(object key, Func<object> valueProvider)
             {
-                return _creationTimes.ContainsKey((TKey) key) && (DateTime.Now - _creationTimes[(TKey) key] > _expirationInterval);
+                DateTime creationTime;
+                return _creationTimes.TryGetValue((TKey) key, out creationTime) && (DateTime.Now - creationTime > _expirationInterval);
             }
         }
     }

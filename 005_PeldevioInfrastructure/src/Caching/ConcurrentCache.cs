@@ -95,7 +95,7 @@ namespace Peldevio.Infrastructure.Caching
             foreach (var key in _items.Keys)
             {
                 var keyCopy = key;
-                if (_policy.IsExpired(key, () => _items[keyCopy]))
+                if (_policy.IsExpired(key, () => { TValue value; _items.TryGetValue(keyCopy, out value); return value; }))
                     this.Invalidate(key);
             }
         }

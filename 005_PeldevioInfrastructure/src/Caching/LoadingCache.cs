@@ -54,15 +54,17 @@ namespace Peldevio.Infrastructure.Caching
         {
             EnsureNotDisposed();
 
-            TValue result = GetIfPresent(key);
+            GetIfPresent(key); // Records the hit or the miss.
+            TValue result;
+            bool cached = _items.TryGetValue(key, out result);
 
-            if (result != null && _policy.IsExpired(key, () => result) && _items.TryRemove(key, out result))
+            if (cached && _policy.IsExpired(key, () => result) && _items.TryRemove(key, out result))
             {
                 _policy.OnInvalidated(key, result);
-                result = default(TValue);
+                cached = false;
             }
 
-            if (result == null || result.Equals(default(TValue)))
+            if (!cached)
             {
                 var startTime = DateTime.Now;
 

@@ -36,12 +36,12 @@ namespace Peldevio.Infrastructure.Collections
         {
             if (!ContainsKey(key)) return false;
 
-            this[key].Remove(value);
+            bool removed = this[key].Remove(value);
 
             if (this[key].Count == 0)
                 Remove(key);
 
-            return true;
+            return removed;
         }
 
         public bool RemoveAll(TKey key, Predicate<TValue> match)

@@ -11,7 +11,7 @@ namespace Peldevio.Infrastructure.IO
         private readonly string _rootPath;
         private readonly IEnumerable<string> _contents;
 
-        private static IEnumerable<DirectoryStructure> EnumerateRecursive(string path)
+        private static IEnumerable<DirectoryStructure> EnumerateRecursive(string path, string directoryPattern)
         {
             IEnumerable<string> directories;
 
@@ -22,14 +22,14 @@ namespace Peldevio.Infrastructure.IO
                     yield break;
                 }
 
-                directories = Directory.EnumerateDirectories(path, "*", SearchOption.TopDirectoryOnly);
+                directories = Directory.EnumerateDirectories(path, directoryPattern, SearchOption.TopDirectoryOnly);
             }
             catch (UnauthorizedAccessException)
             {
                 yield break;
             }
 
-            foreach (var structure in directories.SelectMany(EnumerateRecursive))
+            foreach (var structure in directories.SelectMany(directory => EnumerateRecursive(directory, directoryPattern)))
             {
                 yield return structure;
             }
@@ -39,7 +39,7 @@ namespace Peldevio.Infrastructure.IO
 
         public static IEnumerable<string> MatchStructure(DirectoryStructure match, string rootPath, string directoryPattern, float tolerance)
         {
-            return EnumerateRecursive(rootPath)
+            return EnumerateRecursive(rootPath, directoryPattern)
                 .Where(structure => IsRelativeMatch(structure, match, tolerance))
                 .Select(structure => structure.RootPath);
         }

@@ -133,6 +133,7 @@ namespace Peldevio.Infrastructure.Tasks
                 _timerThread.Abort();
                 _timerThread.Join();
                 _tasks.Clear();
+                _tasksLock.Dispose();
             }
         }
 

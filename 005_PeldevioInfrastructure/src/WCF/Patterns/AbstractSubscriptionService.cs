@@ -31,9 +31,11 @@ namespace Peldevio.Infrastructure.WCF.Patterns
 		/// </summary>
 		protected void InvokeCallback(Action<TCallback> action)
 		{
-			// Iterates a copy, so removing a failed callback inside the loop does not break the
-			// enumeration.
-			foreach (var callback in _callbacks.ToList())
+			// Iterates a copy taken under the lock, so removing a failed callback inside the loop
+			// does not break the enumeration.
+			List<TCallback> callbacks;
+			lock (_callbacks) callbacks = _callbacks.ToList();
+			foreach (var callback in callbacks)
 			{
 				try
 				{
@@ -44,7 +46,7 @@ namespace Peldevio.Infrastructure.WCF.Patterns
 					_logger.Error("An error occurred whilst invoking an operation against callbacks.", exception);
 					// One failure is enough to drop a subscriber, which must call Subscribe again
 					// to receive further callbacks.
-					_callbacks.Remove(callback);
+					lock (_callbacks) _callbacks.Remove(callback);
 				}
 			}
 		}

@@ -59,9 +59,10 @@ namespace Peldevio.Infrastructure.WCF.Reliability
 			{
 				try
 				{
-					// Detach from the current channel, and then create a new channel
-					// in its place.
+					// Detach from and abort the current channel, and then create a new
+					// channel in its place.
 					CommunicationObject.Faulted -= OnFaulted;
+					CommunicationObject.Abort();
 					// The factory is reused, so the replacement channel has the same address,
 					// binding and, for duplex, the same callback instance.
 					_channel = _channelFactory.CreateChannel();
@@ -106,6 +107,8 @@ namespace Peldevio.Infrastructure.WCF.Reliability
 						// down instead.
 						CommunicationObject.Abort();
 					}
+
+					_channelFactory.Abort();
 				}
 			}
 

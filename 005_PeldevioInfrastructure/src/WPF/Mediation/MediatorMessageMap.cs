@@ -54,9 +54,9 @@ namespace Peldevio.Infrastructure.WPF.Mediation
 			{
 				if (_map.ContainsKey(message))
 				{
-					// The sequence is lazy, so dead targets are filtered out only when the caller
-					// enumerates it, after the lock has been released.
-					actions = _map[message].Where(weak => weak.IsAlive).Select(weak => weak.Get());
+					// The list is made under the lock, so dead targets are filtered out here and
+					// the caller enumerates a copy.
+					actions = _map[message].Where(weak => weak.IsAlive).Select(weak => weak.Get()).ToList();
 
 					if (_map[message].Count == 0)
 					{

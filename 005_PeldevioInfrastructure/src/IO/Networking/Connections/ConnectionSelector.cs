@@ -75,9 +75,9 @@ namespace Peldevio.Infrastructure.IO.Networking.Connections
             public RegistrationEnumerator(ConnectionSelector parent)
             {
                 _parent = parent;
-                _innerEnumerator = parent._registrations.GetEnumerator();
-
                 parent._registrationsLock.EnterReadLock();
+
+                _innerEnumerator = parent._registrations.GetEnumerator();
             }
 
             protected override void Dispose(bool managed)

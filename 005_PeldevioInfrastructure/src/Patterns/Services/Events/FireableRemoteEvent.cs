@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 
 namespace Peldevio.Infrastructure.Patterns.Services.Events
@@ -41,13 +42,14 @@ namespace Peldevio.Infrastructure.Patterns.Services.Events
         /// </summary>
         public void FireEvent()
         {
+            // Listeners run outside the lock, so they may register or unregister listeners.
+            IRemoteEventListener[] listeners;
             _readerWriterLock.EnterReadLock();
-            try
-            {
-                foreach (var listener in _listeners)
-                    listener.OnEvent();
-            }
+            try { listeners = _listeners.ToArray(); }
             finally { _readerWriterLock.ExitReadLock(); }
+
+            foreach (var listener in listeners)
+                listener.OnEvent();
         }
     }
 
@@ -90,13 +92,14 @@ namespace Peldevio.Infrastructure.Patterns.Services.Events
         /// <param name="param">The parameter to pass in to the event.</param>
         public void FireEvent(T param)
         {
+            // Listeners run outside the lock, so they may register or unregister listeners.
+            IRemoteEventListener<T>[] listeners;
             _readerWriterLock.EnterReadLock();
-            try
-            {
-                foreach (var listener in _listeners)
-                    listener.OnEvent(param);
-            }
+            try { listeners = _listeners.ToArray(); }
             finally { _readerWriterLock.ExitReadLock(); }
+
+            foreach (var listener in listeners)
+                listener.OnEvent(param);
         }
     }
 }

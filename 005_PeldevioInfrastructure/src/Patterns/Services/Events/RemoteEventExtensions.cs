@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Peldevio.Infrastructure.Patterns.Disposal;
 
 namespace Peldevio.Infrastructure.Patterns.Services.Events
@@ -110,7 +111,8 @@ namespace Peldevio.Infrastructure.Patterns.Services.Events
             {
                 lock (_listeners)
                 {
-                    foreach (var listener in _listeners)
+                    // A copy, so a listener may unregister from within its callback.
+                    foreach (var listener in _listeners.ToArray())
                         listener.OnEvent(value);
                 }
             }

@@ -84,9 +84,10 @@ namespace Peldevio.Infrastructure.IO.Networking.Connections.Sockets
         /// <returns>An <see cref="IConnection"/>.</returns>
         public IConnection BuildConnection(EndPoint remoteEndpoint)
         {
+            Socket socket = null;
             try
             {
-                var socket = CreateSocket(_creationOptions);
+                socket = CreateSocket(_creationOptions);
                 // Blocks until the connection is made or fails; a failure lands in the catch
                 // below.
                 socket.Connect(remoteEndpoint);
@@ -94,6 +95,7 @@ namespace Peldevio.Infrastructure.IO.Networking.Connections.Sockets
             }
             catch (SocketException ex)
             {
+                if (socket != null) socket.Dispose();
                 throw new NetworkException("An error occurred whilst instantiating a SocketConnection", ex);
             }
         }
@@ -118,6 +120,7 @@ namespace Peldevio.Infrastructure.IO.Networking.Connections.Sockets
             }
             catch (SocketException ex)
             {
+                ((Socket)result.AsyncState).Dispose();
                 throw new NetworkException("An error occurred whilst instantiating asynchronously a SocketConnection", ex);
             }
         }

@@ -42,8 +42,16 @@ namespace Peldevio.Infrastructure.IO.Networking.Connections.Sockets
             // SocketException rather than the first accept. The backlog defaults to 50 pending
             // connections.
             _socket = new Socket(creationOptions.AddressFamily, creationOptions.SocketType, creationOptions.ProtocolType);
-            _socket.Bind(localEndpoint);
-            _socket.Listen(listenBacklog);
+            try
+            {
+                _socket.Bind(localEndpoint);
+                _socket.Listen(listenBacklog);
+            }
+            catch (SocketException)
+            {
+                _socket.Dispose();
+                throw;
+            }
         }
 
         /// <summary>
@@ -89,6 +97,7 @@ namespace Peldevio.Infrastructure.IO.Networking.Connections.Sockets
             if (managed)
             {
                 _socket.Dispose();
+                if (_next != null) _next.Dispose();
             }
         }
 
