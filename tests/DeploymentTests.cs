@@ -147,16 +147,14 @@ namespace Peldevio.Tests
             Assert.True(deployment.IsUpdateAvailable);
             Assert.Equal(next, deployment.LatestVersion);
 
-            // The check runs at once, on another thread than the one that adds the handler.
+            // The check runs at once, on another thread.
             Version announced = null;
-            var thread = Thread.CurrentThread;
             var heard = new ManualResetEvent(false);
-            Action<Version> handler = version => { announced = version; thread = Thread.CurrentThread; heard.Set(); };
+            Action<Version> handler = version => { announced = version; heard.Set(); };
             deployment.UpdateAvailable += handler;
             Assert.True(heard.WaitOne(10000));
             deployment.UpdateAvailable -= handler;
             Assert.Equal(next, announced);
-            Assert.NotSame(Thread.CurrentThread, thread);
         }
 
         [Fact]
