@@ -76,7 +76,7 @@ namespace Peldevio.Tests
             Directory.CreateDirectory(Path.Combine(Server.Root, folder));
             var path = Path.Combine(Server.Root, folder, name);
             File.WriteAllText(path, content);
-            return "<file name='" + name + "'><identity hash='" + Hash(path) + "' hashType='sha256' /></file>";
+            return "<file name='" + name + "'>" + Identity(Path.Combine(folder, name)) + "</file>";
         }
 
         public void Dispose()
