@@ -7,6 +7,6 @@ namespace Peldevio.Guardian.Backend.Encoding
 {
     public interface IMimeBodyConverter
     {
-        Peldevio.Guardian.Backend.Encoding.Mime.IMimeBody Convert(object source);
+        IMimeBody Convert(object source);
     }
 }

@@ -5,9 +5,9 @@ namespace Peldevio.Guardian.Backend.Encoding
     [AttributeUsage(AttributeTargets.Enum | AttributeTargets.Parameter | AttributeTargets.ReturnValue | AttributeTargets.Class | AttributeTargets.Struct, Inherited = false, AllowMultiple = false)]
     public sealed class TypeEncoderAttribute : Attribute
     {
-        public TypeEncoderAttribute(Type converterType)
+        public TypeEncoderAttribute(Type encoderType)
         {
-            EncoderType = converterType;
+            EncoderType = encoderType;
         }
 
         public Type EncoderType { get; set; }

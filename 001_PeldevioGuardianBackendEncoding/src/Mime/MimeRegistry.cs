@@ -12,10 +12,10 @@ namespace Peldevio.Guardian.Backend.Encoding.Mime
             return GetContentTypeFromExtension(Path.GetExtension(filename));
         }
 
-        public static string GetContentTypeFromExtension(string filename)
+        public static string GetContentTypeFromExtension(string extension)
         {
-            RegistryKey rk = Registry.ClassesRoot.OpenSubKey(filename);
-            object contentType = rk == null ? null : rk.GetValue("Content-Type");
+            RegistryKey key = Registry.ClassesRoot.OpenSubKey(extension);
+            object contentType = key == null ? null : key.GetValue("Content-Type");
             return contentType == null ? "application/octet-stream" : contentType.ToString();
         }
     }
