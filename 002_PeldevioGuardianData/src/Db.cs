@@ -9,9 +9,9 @@ namespace Peldevio.Guardian.Data
     public static class Db
     {
         private static readonly Lazy<SimpleRepository> __repository =
-            new Lazy<SimpleRepository>(() => new SimpleRepository(StorageConnectionString, SimpleRepositoryOptions.RunMigrations));
+            new Lazy<SimpleRepository>(() => new SimpleRepository(StorageConnectionStringName, SimpleRepositoryOptions.RunMigrations));
 
-        private const string StorageConnectionString = "Storage";
+        private const string StorageConnectionStringName = "Storage";
         public static SimpleRepository Storage { get { return __repository.Value; } }
 
         public static void InterlockedAdd<T>(this SimpleRepository repository, T item) where T : class, new()
