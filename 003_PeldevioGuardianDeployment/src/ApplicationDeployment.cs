@@ -163,12 +163,12 @@ namespace Peldevio.Guardian.Deployment {
             if (target == null) { throw new DeploymentException("The assembly {0} is not mapped in the deployment manifest.".F(fileName)); }
 
             var targetUri = target.ResolveUri();
-            var stream = _communicator.StreamFile(targetUri).ToArray();
+            var bytes = _communicator.StreamFile(targetUri).ToArray();
             // Only code whose hash matches the identity in the local manifest is loaded.
-            if (target.Identity == null || HashCalculators.Select(target.Identity.HashType).CalculateHash(stream) != target.Identity.Hash) {
+            if (target.Identity == null || HashCalculators.Select(target.Identity.HashType).CalculateHash(bytes) != target.Identity.Hash) {
               throw new DeploymentException("The assembly {0} does not match its identity in the deployment manifest.".F(fileName));
             }
-            __assemblyCache[assemblyName] = Assembly.Load(stream);
+            __assemblyCache[assemblyName] = Assembly.Load(bytes);
           }
         }
       }

@@ -10,12 +10,12 @@ using Peldevio.Infrastructure.Mathematics.Hashing;
 
 namespace Peldevio.Guardian.Deployment.Manifest {
   public sealed class DeploymentManifest {
-    const string SchemaFileName = "Peldevio.Guardian.Deployment.Manifest.DeploymentManifest.xsd";
+    const string SchemaResourceName = "Peldevio.Guardian.Deployment.Manifest.DeploymentManifest.xsd";
     static readonly Lazy<XmlSchemaSet> __manifestSchemaSet = new Lazy<XmlSchemaSet>(() => {
       var schemaSet = new XmlSchemaSet();
       var currentAssembly = Assembly.GetExecutingAssembly();
-      using (var manifestStream = currentAssembly.GetManifestResourceStream(SchemaFileName)) {
-        if (manifestStream == null) { throw new InvalidOperationException("Failed to resolve the schema resource at {0}.".F(SchemaFileName)); }
+      using (var manifestStream = currentAssembly.GetManifestResourceStream(SchemaResourceName)) {
+        if (manifestStream == null) { throw new InvalidOperationException("Failed to resolve the schema resource at {0}.".F(SchemaResourceName)); }
         using (var textReader = new StreamReader(manifestStream))
         using (var xmlReader = XmlReader.Create(textReader)) {
           schemaSet.Add(null, xmlReader);

@@ -54,22 +54,22 @@ namespace Peldevio.Guardian.Deployment.Manifest.Mappings {
       /// Processes a directory, optionally recursively, mapping assemblies and files to references in a deployment.
       /// </summary>
       /// <param name="rootPath">The physical path to the exploded root directory.</param>
-      /// <param name="relativePath">The relative path of the exploded sub-directory.</param>
+      /// <param name="directoryPath">The physical path of the exploded sub-directory.</param>
       /// <param name="deployment">The deployment instance to which to append the mappings.</param>
       /// <param name="recursive">Indicates whether to process recursively or not.</param>
       /// <param name="hashCalculator">An optional hash calculator to process hashes for the files/assemblies.</param>
-      public static void ProcessDirectory(string rootPath, string relativePath, XDeployment deployment, bool recursive = false, IHashCalculator hashCalculator = null) {
-        __logger.Trace("Processing directory {0}".F(relativePath));
+      public static void ProcessDirectory(string rootPath, string directoryPath, XDeployment deployment, bool recursive = false, IHashCalculator hashCalculator = null) {
+        __logger.Trace("Processing directory {0}".F(directoryPath));
 
         // Manifests separate folders with backslashes, whatever the system that made them.
-        var relativePathFromRoot = relativePath.Substring(rootPath.Length).Replace(Path.DirectorySeparatorChar, '\\');
+        var relativePathFromRoot = directoryPath.Substring(rootPath.Length).Replace(Path.DirectorySeparatorChar, '\\');
         if (string.IsNullOrWhiteSpace(relativePathFromRoot)) { relativePathFromRoot = @"\"; }
 
         var assemblyCount = 0;
         var fileCount = 0;
 
         var folder = new XFolder(relativePathFromRoot);
-        var files = Directory.EnumerateFiles(relativePath).ToList();
+        var files = Directory.EnumerateFiles(directoryPath).ToList();
         Parallel.ForEach(files.Where(IsAssembly), assemblyPath => { // Process assemblies
           XIdentity identity = null;
           if (hashCalculator != null) {
@@ -112,25 +112,24 @@ namespace Peldevio.Guardian.Deployment.Manifest.Mappings {
 
         __logger.Trace("{0} total processed.".F(assemblyCount + fileCount));
         deployment.Folders.Add(folder);
-        if (recursive) { foreach (var subDir in Directory.EnumerateDirectories(relativePath)) { ProcessDirectory(rootPath, subDir, deployment, true, hashCalculator); } }
+        if (recursive) { foreach (var subDir in Directory.EnumerateDirectories(directoryPath)) { ProcessDirectory(rootPath, subDir, deployment, true, hashCalculator); } }
       }
 
       /// <summary>
-      /// Predicate providing a means of determining whether a file is considered a ./NET assembly.
+      /// Predicate providing a means of determining whether a file is considered a .NET assembly.
       /// </summary>
       /// <param name="file">The file to check.</param>
       static bool IsAssembly(string file) {
         try {
           // This method does not actually perform a load of the file contents, see .NETFramework/v3.5/clr/src/BCL/System/Reflection/AssemblyName.cs#L359
-          var assemblyName = AssemblyName.GetAssemblyName(file);
+          AssemblyName.GetAssemblyName(file);
           return true;
         }
         catch (BadImageFormatException) { return false; }
       }
 
       static Version GetAssemblyVersion(string file) {
-        var assemblyName = AssemblyName.GetAssemblyName(file);
-        return assemblyName.Version;
+        return AssemblyName.GetAssemblyName(file).Version;
       }
     }
   }
