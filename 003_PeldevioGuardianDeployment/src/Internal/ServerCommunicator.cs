@@ -107,8 +107,7 @@ namespace Peldevio.Guardian.Deployment.Internal
 
         public Version FetchLatestVersion()
         {
-            var manifest = FetchUpdateManifest();
-            return manifest.Deployment.Version;
+            return FetchUpdateManifest().Deployment.Version;
         }
 
         public MemoryStream StreamFile(Uri relativeUri)
@@ -131,10 +130,7 @@ namespace Peldevio.Guardian.Deployment.Internal
         public void BeginPolling()
         {
             _pollingTaskToken = Observable.Interval(__pollingInterval)
-                                          .Subscribe(_ =>
-                                                     {
-                                                         PollNow();
-                                                     });
+                                          .Subscribe(_ => PollNow());
 
             // Immediately prompt a poll, off the caller's thread
             ThreadPool.QueueUserWorkItem(_ => PollNow());

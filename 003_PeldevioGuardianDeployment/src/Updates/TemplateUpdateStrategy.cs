@@ -20,9 +20,7 @@ namespace Peldevio.Guardian.Deployment.Updates
 
         protected bool ValidateHash(IHasIdentity item, string path)
         {
-            return item.Identity != null
-                       ? CalculateHash(item.Identity.HashType, path) == item.Identity.Hash
-                       : false;
+            return item.Identity != null && CalculateHash(item.Identity.HashType, path) == item.Identity.Hash;
         }
 
         protected static string InsideDeployment(string path)
@@ -48,20 +46,18 @@ namespace Peldevio.Guardian.Deployment.Updates
 
         protected virtual void UpdateAssemblies(XFolder folder, string folderPath, ServerCommunicator communicator)
         {
-            string assemblyPath;
             foreach (var assembly in folder.Assemblies)
             {
-                assemblyPath = InsideDeployment(Path.Combine(folderPath, assembly.AssemblyName));
+                var assemblyPath = InsideDeployment(Path.Combine(folderPath, assembly.AssemblyName));
                 UpdateAssembly(assembly, assemblyPath, folderPath, communicator);
             }
         }
 
         protected virtual void UpdateFiles(XFolder folder, string folderPath, ServerCommunicator communicator)
         {
-            string filePath;
             foreach (var file in folder.Files)
             {
-                filePath = InsideDeployment(Path.Combine(folderPath, file.FileName));
+                var filePath = InsideDeployment(Path.Combine(folderPath, file.FileName));
                 UpdateFile(file, filePath, folderPath, communicator);
             }
         }
@@ -72,10 +68,9 @@ namespace Peldevio.Guardian.Deployment.Updates
 
         internal sealed override void Update(DeploymentManifest manifest, ServerCommunicator communicator)
         {
-            string folderPath;
             foreach (var folder in manifest.Deployment.Folders)
             {
-                folderPath = InsideDeployment(Path.Combine(Environment.CurrentDirectory, folder.RelativePath.TrimStart('.', '\\').Replace('\\', Path.DirectorySeparatorChar)));
+                var folderPath = InsideDeployment(Path.Combine(Environment.CurrentDirectory, folder.RelativePath.TrimStart('.', '\\').Replace('\\', Path.DirectorySeparatorChar)));
                 if (!Directory.Exists(folderPath))
                 {
                     Logger.Trace("Creating folder " + folderPath);

@@ -13,16 +13,14 @@ namespace Peldevio.Guardian.Deployment.Validation
 
         protected static string CalculateHash(HashType hashType, string localPath)
         {
-            var hashCalculator = Infrastructure.Mathematics.Hashing.HashCalculators.Select(hashType);
+            var hashCalculator = HashCalculators.Select(hashType);
             var bytes = File.ReadAllBytes(localPath);
             return hashCalculator.CalculateHash(bytes);
         }
 
         protected bool ValidateHash(IHasIdentity item, string path)
         {
-            return item.Identity != null
-                       ? CalculateHash(item.Identity.HashType, path) == item.Identity.Hash
-                       : false;
+            return item.Identity != null && CalculateHash(item.Identity.HashType, path) == item.Identity.Hash;
         }
 
         #endregion
@@ -38,20 +36,18 @@ namespace Peldevio.Guardian.Deployment.Validation
 
         protected virtual void ValidateAssemblies(XFolder folder, string folderPath, ServerCommunicator communicator)
         {
-            string assemblyPath;
             foreach (var assembly in folder.Assemblies)
             {
-                assemblyPath = Path.Combine(folderPath, assembly.AssemblyName);
+                var assemblyPath = Path.Combine(folderPath, assembly.AssemblyName);
                 ValidateAssembly(assembly, assemblyPath, folderPath, communicator);
             }
         }
 
         protected virtual void ValidateFiles(XFolder folder, string folderPath, ServerCommunicator communicator)
         {
-            string filePath;
             foreach (var file in folder.Files)
             {
-                filePath = Path.Combine(folderPath, file.FileName);
+                var filePath = Path.Combine(folderPath, file.FileName);
                 ValidateFile(file, filePath, folderPath, communicator);
             }
         }
@@ -62,10 +58,9 @@ namespace Peldevio.Guardian.Deployment.Validation
 
         internal sealed override void Validate(DeploymentManifest manifest, ServerCommunicator communicator)
         {
-            string folderPath;
             foreach (var folder in manifest.Deployment.Folders)
             {
-                folderPath = Path.Combine(Environment.CurrentDirectory, folder.RelativePath.TrimStart('.', '\\').Replace('\\', Path.DirectorySeparatorChar));
+                var folderPath = Path.Combine(Environment.CurrentDirectory, folder.RelativePath.TrimStart('.', '\\').Replace('\\', Path.DirectorySeparatorChar));
                 if (!Directory.Exists(folderPath))
                 {
                     Directory.CreateDirectory(folderPath);
