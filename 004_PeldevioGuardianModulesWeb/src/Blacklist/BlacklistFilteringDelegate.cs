@@ -17,7 +17,7 @@ namespace Peldevio.Guardian.Modules.Web.Blacklist
 
         public bool IsFiltered(Uri uri)
         {
-            var status = _provider.IsFiltered(uri);
+            var status = _provider.GetBlockStatus(uri);
             return status == BlockStatus.ByDomain || status == BlockStatus.ByUrl;
         }
     }

@@ -14,9 +14,9 @@ namespace Peldevio.Guardian.Modules.Web.Blacklist
             _aspect = aspect;
         }
 
-        public BlockStatus IsFiltered(Uri requestUri)
+        public BlockStatus GetBlockStatus(Uri requestUri)
         {
-            return _aspect.QueryIsBlocked(requestUri.ToString());
+            return _aspect.GetAddressBlockStatus(requestUri.ToString());
         }
     }
 }

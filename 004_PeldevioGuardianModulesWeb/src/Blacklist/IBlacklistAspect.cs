@@ -20,6 +20,6 @@ namespace Peldevio.Guardian.Modules.Web.Blacklist
     {
         [RemoteAction("getAddressBlockStatus")]
         [RequiresDeviceCode]
-        BlockStatus QueryIsBlocked(string address);
+        BlockStatus GetAddressBlockStatus(string address);
     }
 }

@@ -4,6 +4,6 @@ namespace Peldevio.Guardian.Modules.Web.Blacklist
 {
     interface IBlacklistProvider
     {
-        BlockStatus IsFiltered(Uri requestUri);
+        BlockStatus GetBlockStatus(Uri requestUri);
     }
 }
