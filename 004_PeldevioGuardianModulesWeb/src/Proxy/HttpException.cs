@@ -42,10 +42,7 @@ namespace Peldevio.Guardian.Modules.Web.Proxy
 
         public byte[] ToByteArray()
         {
-            Encoding encoding = Encoding.ASCII;
-            string data = ToString();
-
-            return encoding.GetBytes(data);
+            return Encoding.ASCII.GetBytes(ToString());
         }
 
         public override string ToString()

@@ -25,8 +25,8 @@ namespace Peldevio.Guardian.Modules.Web.Proxy
         private volatile bool _isTerminating;
 
         private static readonly SocketCreationOptions __socketCreationOptions = SocketCreationOptions.TcpIp4;
-        private static readonly DnsCache __endpointcache = new DnsCache(TimeSpan.FromMinutes(5));
-        private static readonly IEndpointResolver __endpointResolver = new DnsEndpointResolver(__endpointcache);
+        private static readonly DnsCache __endpointCache = new DnsCache(TimeSpan.FromMinutes(5));
+        private static readonly IEndpointResolver __endpointResolver = new DnsEndpointResolver(__endpointCache);
 
         public LightweightProxyServer(EndPoint endpoint, IFilteringDelegate filteringDelegate)
         {
@@ -51,10 +51,10 @@ namespace Peldevio.Guardian.Modules.Web.Proxy
                     if (!_isTerminating)
                         _connectionListener.BeginAcceptConnection(OnConnectionAccepted, null);
                 }
-                catch (Exception fex)
+                catch (Exception acceptException)
                 {
-                    __logger.Fatal("The socket connection listener failed to start an asynchronous accept. The proxy server will no longer function.", fex);
-                    UnhandledException(fex);
+                    __logger.Fatal("The socket connection listener failed to start an asynchronous accept. The proxy server will no longer function.", acceptException);
+                    UnhandledException(acceptException);
 
                     return;
                 }
@@ -130,19 +130,19 @@ namespace Peldevio.Guardian.Modules.Web.Proxy
                             var serviceBuffer = new byte[2048];
                             var clientBuffer = new byte[8192];
 
-                            var clientTarget = new PipeContext(serviceBuffer, clientConnection, serviceConnection);
-                            var serviceTarget = new PipeContext(clientBuffer, serviceConnection, clientConnection);
+                            var clientToService = new PipeContext(serviceBuffer, clientConnection, serviceConnection);
+                            var serviceToClient = new PipeContext(clientBuffer, serviceConnection, clientConnection);
 
-                            context.AddPipeContext(clientTarget);
-                            context.AddPipeContext(serviceTarget);
+                            context.AddPipeContext(clientToService);
+                            context.AddPipeContext(serviceToClient);
 
                             int remaining = (int) (read - stream.Position);
 
                             if (remaining > 0)
                                 serviceConnection.SendAll(buffer, (int) stream.Position, remaining);
 
-                            clientConnection.BeginRead(serviceBuffer, 0, serviceBuffer.Length, OnDataReceived, clientTarget);
-                            serviceConnection.BeginRead(clientBuffer, 0, clientBuffer.Length, OnDataReceived, serviceTarget);
+                            clientConnection.BeginRead(serviceBuffer, 0, serviceBuffer.Length, OnDataReceived, clientToService);
+                            serviceConnection.BeginRead(clientBuffer, 0, clientBuffer.Length, OnDataReceived, serviceToClient);
                         }
                         catch (Exception)
                         {
@@ -156,13 +156,13 @@ namespace Peldevio.Guardian.Modules.Web.Proxy
                     clientConnection.SafeDispose();
                 }
             }
-            catch (HttpException httpex)
+            catch (HttpException httpException)
             {
                 try
                 {
                     try
                     {
-                        httpex.WriteTo(clientConnection);
+                        httpException.WriteTo(clientConnection);
                     }
                     catch (Exception)
                     {
@@ -230,7 +230,7 @@ namespace Peldevio.Guardian.Modules.Web.Proxy
 
         private static void OnDataReceived(IAsyncResult result)
         {
-            var context = ((PipeContext) result.AsyncState);
+            var context = (PipeContext) result.AsyncState;
             IConnection source = context.Source;
             IConnection destination = context.Destination;
             byte[] buffer = context.Buffer;
@@ -244,11 +244,11 @@ namespace Peldevio.Guardian.Modules.Web.Proxy
                 if (read > 0)
                 {
                     // ..relay the bytes to the destination asynchronously.
-                    destination.BeginSend(buffer, 0, read, resultB =>
+                    destination.BeginSend(buffer, 0, read, sendResult =>
                     {
                         try
                         {
-                            destination.EndSend(resultB);
+                            destination.EndSend(sendResult);
 
                             // ..keep reading.
                             source.BeginRead(buffer, 0, buffer.Length, OnDataReceived, context);
