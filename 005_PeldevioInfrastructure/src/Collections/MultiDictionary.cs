@@ -64,7 +64,7 @@ namespace Peldevio.Infrastructure.Collections
 
         #endregion Public methods
 
-        #region Hepper methods
+        #region Helper methods
 
         /// <summary>
         /// Checks whether the key already exists in the dictionary, and invalidates the value if it is <c>null</c>.
@@ -82,6 +82,6 @@ namespace Peldevio.Infrastructure.Collections
             }
         }
 
-        #endregion Hepper methods
+        #endregion Helper methods
     }
 }

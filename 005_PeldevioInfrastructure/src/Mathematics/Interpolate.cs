@@ -34,14 +34,14 @@ namespace Peldevio.Infrastructure.Mathematics
         /// <returns>A <see cref="double"/>.</returns>
         public static double Cos(double a, double b, double x)
         {
-            var x2 = x * Math.PI;
-            // fac3 rises from 0 to 1 along half a cosine wave and is flat at both ends. x = 0.25
+            var angle = x * Math.PI;
+            // weight rises from 0 to 1 along half a cosine wave and is flat at both ends. x = 0.25
             // gives (1 - 0.7071) / 2 ≈ 0.146, and x = 0.5 gives exactly 0.5.
-            var fac3 = (1 - Math.Cos(x2)) * 0.5;
+            var weight = (1 - Math.Cos(angle)) * 0.5;
 
             // With a = 0 and b = 10, x = 0.25 gives about 1.46 where Linear gives 2.5, so the
             // change starts and finishes more gently.
-            return (a * (1 - fac3)) + (b * fac3);
+            return (a * (1 - weight)) + (b * weight);
         }
 
         /// <summary>

@@ -21,16 +21,16 @@ namespace Peldevio.Infrastructure.Mathematics.Hashing
         /// <returns>A <see cref="string"/> containing the hash.</returns>
         public static string CalculateHash(this IHashCalculator hashCalculator, IFile file)
         {
-            using (MemoryStream memory_stream = new MemoryStream())
-            using (Stream file_stream = file.Open(FileAccess.Read))
+            using (MemoryStream memoryStream = new MemoryStream())
+            using (Stream fileStream = file.Open(FileAccess.Read))
             {
                 // The copy moves 4 KB at a time, but the memory stream grows to the full file
                 // size, so memory use matches the file length. An empty file hashes an empty
                 // array.
-                file_stream.Copy(memory_stream, ByteMeasure.FromKilobytes(4));
+                fileStream.Copy(memoryStream, ByteMeasure.FromKilobytes(4));
 
                 // ToArray returns a new array exactly as long as the bytes written.
-                var contents = memory_stream.ToArray();
+                var contents = memoryStream.ToArray();
 
                 return hashCalculator.CalculateHash(contents);
             }

@@ -38,7 +38,7 @@ namespace Peldevio.Infrastructure.Mathematics.Hashing
                 var data = hash.ComputeHash(contents);
                 // Each of the 32 digest bytes becomes two lowercase hex digits, giving a
                 // 64-character string. A byte of 10 becomes "0a" and 255 becomes "ff".
-                return data.Aggregate(String.Empty, (current, character) => current + String.Format("{0:x2}", character));
+                return data.Aggregate(String.Empty, (current, digestByte) => current + String.Format("{0:x2}", digestByte));
             }
         }
     }
