@@ -9,7 +9,7 @@ namespace Peldevio.Infrastructure.Caching
         public CachingException() { }
         public CachingException(string message) : base(message) { }
         public CachingException(string message, Exception innerException) : base(message, innerException) { }
-        protected CachingException(SerializationInfo info, System.Runtime.Serialization.StreamingContext context) : base(info, context) { }
+        protected CachingException(SerializationInfo info, StreamingContext context) : base(info, context) { }
     }
 
     [Serializable]
@@ -18,7 +18,7 @@ namespace Peldevio.Infrastructure.Caching
         public AlreadyExistsException() { }
         public AlreadyExistsException(string message) : base(message) { }
         public AlreadyExistsException(string message, Exception innerException) : base(message, innerException) { }
-        protected AlreadyExistsException(SerializationInfo info, System.Runtime.Serialization.StreamingContext context) : base(info, context) { }
+        protected AlreadyExistsException(SerializationInfo info, StreamingContext context) : base(info, context) { }
     }
 
     [Serializable]
@@ -27,7 +27,7 @@ namespace Peldevio.Infrastructure.Caching
         public CacheLoaderException() { }
         public CacheLoaderException(string message) : base(message) { }
         public CacheLoaderException(string message, Exception innerException) : base(message, innerException) { }
-        protected CacheLoaderException(SerializationInfo info, System.Runtime.Serialization.StreamingContext context) : base(info, context) { }
+        protected CacheLoaderException(SerializationInfo info, StreamingContext context) : base(info, context) { }
         public CacheLoaderException(Exception innerException) : base("An error occurred whilst loading values into a cache.", innerException) { }
     }
 }

@@ -71,8 +71,7 @@ namespace Peldevio.Infrastructure.IO.Networking.Connections.Sockets
             try
             {
                 // Blocks until a client connects.
-                var socket = _socket.Accept();
-                return socket;
+                return _socket.Accept();
             }
             catch (SocketException ex)
             {
