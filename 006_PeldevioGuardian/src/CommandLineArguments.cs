@@ -38,7 +38,7 @@ namespace Peldevio.Guardian
             // value, two for "-name" (an empty string, then the name) and three for "-name=value".
             // The limit of 3 keeps any later separators inside the value, so "-a=b=c" gives the
             // value "b=c".
-            var spliter = new Regex(@"^-{1,2}|^/|=|:", RegexOptions.IgnoreCase | RegexOptions.Compiled);
+            var splitter = new Regex(@"^-{1,2}|^/|=|:", RegexOptions.IgnoreCase | RegexOptions.Compiled);
             // Strips at most one quote character from each end, so "'core'" becomes core.
             var remover = new Regex(@"^['""]?(.*?)['""]?$", RegexOptions.IgnoreCase | RegexOptions.Compiled);
 
@@ -48,7 +48,7 @@ namespace Peldevio.Guardian
 
             foreach (var arg in args)
             {
-                var parts = spliter.Split(arg, 3);
+                var parts = splitter.Split(arg, 3);
 
                 switch (parts.Length)
                 {

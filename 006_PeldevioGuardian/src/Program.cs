@@ -19,12 +19,11 @@ namespace Peldevio.Guardian
         [STAThread]
         public static int Main(string[] args)
         {
-            string assemblyPath = Assembly.GetExecutingAssembly().Location;
             // Relative paths resolve against the executable's folder, whatever directory the
             // process was started from.
-            Environment.CurrentDirectory = Path.GetDirectoryName(assemblyPath);
-            CommandLineArguments cla = new CommandLineArguments(args);
-            bool consoleMode = cla["console"] != null;
+            Environment.CurrentDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+            CommandLineArguments commandLine = new CommandLineArguments(args);
+            bool consoleMode = commandLine["console"] != null;
 
             // Shadow copying assemblies from the base directory leaves the files on disk
             // replaceable while they are loaded.
@@ -35,11 +34,11 @@ namespace Peldevio.Guardian
             // Install is checked first, so it wins over any service switch given alongside it. Any
             // exception, including a malformed deviceCode rejected by Guid.Parse, is written to
             // standard error and ends the process with -1.
-            if (cla["install"] != null)
+            if (commandLine["install"] != null)
             {
                 try
                 {
-                    return InstallApplication(cla);
+                    return InstallApplication(commandLine);
                 }
                 catch (Exception ex)
                 {
@@ -50,7 +49,7 @@ namespace Peldevio.Guardian
 
             // A service switch with no value is stored as "true" and, like a missing switch, falls
             // through to the default case.
-            switch (cla["service"])
+            switch (commandLine["service"])
             {
                 case "core":
                     return ExecuteCoreService(args, consoleMode);
@@ -101,8 +100,6 @@ namespace Peldevio.Guardian
 
         private static Assembly OnAssemblyResolve(object sender, ResolveEventArgs args)
         {
-            string assemblyName = args.Name;
-
             // Outside a deployed application no resolution is attempted. A name that the deployment
             // cannot resolve gives null, so the runtime's own lookup fails as usual (optional
             // probes, such as satellite resource assemblies, fail quietly).
@@ -110,7 +107,7 @@ namespace Peldevio.Guardian
             {
                 try
                 {
-                    return ApplicationDeployment.Current.ResolveAssembly(assemblyName);
+                    return ApplicationDeployment.Current.ResolveAssembly(args.Name);
                 }
                 catch (DeploymentException ex)
                 {
