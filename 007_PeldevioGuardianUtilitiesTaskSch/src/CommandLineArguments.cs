@@ -36,9 +36,9 @@ namespace Peldevio.Guardian.Utilities.TaskScheduler
             // token.
             string param = null;
 
-            foreach (var txt in args)
+            foreach (var arg in args)
             {
-                var parts = splitter.Split(txt, 3);
+                var parts = splitter.Split(arg, 3);
 
                 switch (parts.Length)
                 {
@@ -88,7 +88,7 @@ namespace Peldevio.Guardian.Utilities.TaskScheduler
                         break;
                 }
             }
-            // Assume a trailing booleanean parameter without an argument
+            // Assume a trailing boolean parameter without an argument
             if (param != null && _parameters.ContainsKey(param) == false)
                 _parameters.Add(param, "true");
         }

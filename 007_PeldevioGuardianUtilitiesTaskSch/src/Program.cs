@@ -28,7 +28,7 @@ namespace Peldevio.Guardian.Utilities.TaskScheduler
                 return;
             }
 
-            using (var taskService = new Microsoft.Win32.TaskScheduler.TaskService())
+            using (var taskService = new TaskService())
             {
                 // Actions are matched case-sensitively, so "Kill" reaches the default branch even
                 // though parameter names ignore case.
